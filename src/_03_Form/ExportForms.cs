@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
-using RevitExporter._03_Form;
 using RevitExporter._04_Data;
 using VEWizardUI.Wizard;
 
@@ -569,7 +568,7 @@ namespace RevitExportUSX
                         {
 
                             string pathname = txtOutPutPath.Text.Trim();
-                            string[] text = pathname.Split('\\');
+                            string[] text = pathname.Split('\\', '/');
                             revit_filename = text[text.Length - 1];
                         Filename = txtOutPutPath.Text.Trim() + "\\" + revit_filename + ".bimprj";
                         }

@@ -556,7 +556,7 @@ namespace RevitExportUSX
 
                     string pathxml = comdata.m_exportPath;
 
-                    string[] pathsa = pathxml.Split('\\');
+                    string[] pathsa = pathxml.Split('\\', '/');
                     revit_filename = pathsa[pathsa.Length - 1];
 
                     Filename = comdata.m_exportPath + "\\" + revit_filename + ".bimprj";

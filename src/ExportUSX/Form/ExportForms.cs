@@ -1,7 +1,4 @@
-using RevitExporter._01_Common;
-using RevitExporter._03_Function;
 using RevitExporter._04_Data;
-using RevitExporter.Form;
 using RevitExportUSX;
 using System;
 using System.Collections;

@@ -149,7 +149,7 @@ namespace RevitExporter
                 }
 
                 string exportPath = _exportFilePath;
-                string[] path = exportPath.Split(new char[] { '\\' });
+                string[] path = exportPath.Split(new char[] { '\\', '/' });
                 string path3 = path[path.Length - 1];
                 string path2 = _exportFilePath + "\\" + path3 + ".bimprj";
                 if (File.Exists(path2))
@@ -161,7 +161,7 @@ namespace RevitExporter
                     XmlNode rootitem = root as XmlNode;
                     if (rootitem != null)
                     {
-                        foreach (XmlNode item in rootitem.ChildNodes)
+                        foreach (XmlNode item in rootitem.ChildNodes.Cast<XmlNode>().ToList())
                         {
                             //有子节点   
                             if (item.ChildNodes.Count > 0)
@@ -192,7 +192,7 @@ namespace RevitExporter
 
         public void getChildName(string path,string name, System.Xml.XmlNode node, System.Xml.XmlNode rootitem1)
         {
-            foreach (XmlNode item in node.ChildNodes)
+            foreach (XmlNode item in node.ChildNodes.Cast<XmlNode>().ToList())
             {
                 //有子节点
                 if (item.ChildNodes.Count > 0)
@@ -230,7 +230,7 @@ namespace RevitExporter
                     parentRoot.RemoveChild(node);
                 }
                 //当父节点为sonlayer并且节点只有一个时，删除父节点的子节点
-                else if (parentRoot.Name.Equals("Sonlayer") && node.ChildNodes.Count == 1)
+                else if (parentRoot.Name.Equals("Sonlayer") && node.ChildNodes.Count <= 1)
                 {
                     parentRoot.RemoveChild(node);
                 }
@@ -318,13 +318,13 @@ namespace RevitExporter
                     }
                     //属性数据
                     GetPropInfo(doc, element, ref propLevelParam, ref listParams, commonData.dicpublicprop, dicval);
-                    AddPropAssembly(commonData, propLevelParam);
+                    int propIndx = AddPropAssembly(commonData, propLevelParam);
                     //材质数据
                     GetMaterialInfo(doc, element, dicMatInfo);
 
                     EXPORT_FILE_INFO efi = new EXPORT_FILE_INFO();
                     efi.categoryName = categoryName;
-                    efi.propIndx = commonData.m_propAssemblySet.Count - 1;
+                    efi.propIndx = propIndx;
                     if (!commonData.m_exportFileInfo.Keys.Contains(element.Id.ToString()))
                         commonData.m_exportFileInfo.Add(element.Id.ToString(), efi);
                 }
@@ -549,11 +549,11 @@ namespace RevitExporter
             }
         }
 
-        private void AddPropAssembly(CommonData commonData, Dictionary<string, string> propLevelParam)
+        private int AddPropAssembly(CommonData commonData, Dictionary<string, string> propLevelParam)
         {
             if (propLevelParam.Count == 0)
             {
-                return;
+                return -1;
             }
 
             PropAssembly curProp = new PropAssembly();
@@ -580,7 +580,7 @@ namespace RevitExporter
                 string strCur = string.Join(",", curProp.m_surPropWords.ToArray());
                 if (strCur == strPrev)
                 {
-                    return;
+                    return i;
                 }
             }
 
@@ -590,6 +590,7 @@ namespace RevitExporter
                 curProp.m_structureProp = structureV <= 3 && structureV >= 0 ? structureV : 0;
             }
             commonData.m_propAssemblySet.Add(curProp);
+            return commonData.m_propAssemblySet.Count - 1;
         }
         private string GetExportFileDic(CommonData commonData)
         {
@@ -640,7 +641,7 @@ namespace RevitExporter
                                 }
                             }
                         }
-                            fileDic = string.Join("\\", desWordsSet.ToArray());
+                            fileDic = EcanConvertToCh.convertCh(string.Join(Path.DirectorySeparatorChar.ToString(), desWordsSet.ToArray()));
                     }
 
                     if (string.IsNullOrEmpty(fileDic))

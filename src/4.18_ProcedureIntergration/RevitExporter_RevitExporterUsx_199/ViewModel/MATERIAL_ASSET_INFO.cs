@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System.Drawing;
+using Color = System.Drawing.Color;
 
 namespace RevitExporter
 {

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml.Linq;
-using FileOperatorUtils;
 using RevitExporter._04_Data;
-using PRJInfo;
 using System.Linq;
 
 namespace RevitExporter._03_Tool
@@ -193,7 +191,7 @@ namespace RevitExporter._03_Tool
                                 double tempy0 = listap[k].linepoint[0].Y + fileOffsetY;
                                 double newx0 = (tempx0 * cosa - tempy0 * sina) * 0.3048 - converFactorX;
                                 double newy0 = (tempx0 * sina + tempy0 * cosa) * 0.3048 - converFactorY;
-                                double newz0 = (listap[k].linepoint[0].Z + offsetInfo.m_projOffset.zBias) * 0.3048;
+                                double newz0 = listap[k].linepoint[0].Z * 0.3048;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx0 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz0 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy0 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
@@ -202,7 +200,7 @@ namespace RevitExporter._03_Tool
                                 double tempy1 = listap[k].linepoint[1].Y + fileOffsetY;
                                 double newx1 = (tempx1 * cosa - tempy1 * sina) * 0.3048 - converFactorX;
                                 double newy1 = (tempx1 * sina + tempy1 * cosa) * 0.3048 - converFactorY;
-                                double newz1 = (listap[k].linepoint[1].Z + offsetInfo.m_projOffset.zBias) * 0.3048;
+                                double newz1 = listap[k].linepoint[1].Z * 0.3048 + offsetInfo.m_projOffset.zBias;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx1 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz1 - pyz,
                                                                        newy1 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
@@ -211,7 +209,7 @@ namespace RevitExporter._03_Tool
                                 double tempy2 = listap[k].linepoint[2].Y + fileOffsetY;
                                 double newx2 = (tempx2 * cosa - tempy2 * sina) * 0.3048 - converFactorX;
                                 double newy2 = (tempx2 * sina + tempy2 * cosa) * 0.3048 - converFactorY;
-                                double newz2 = (listap[k].linepoint[2].Z + offsetInfo.m_projOffset.zBias) * 0.3048;
+                                double newz2 = listap[k].linepoint[2].Z * 0.3048;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx2 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz2 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy2 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
@@ -220,7 +218,7 @@ namespace RevitExporter._03_Tool
                                 double tempy3 = listap[k].linepoint[3].Y + fileOffsetY;
                                 double newx3 = (tempx3 * cosa - tempy3 * sina) * 0.3048 - converFactorX;
                                 double newy3 = (tempx3 * sina + tempy3 * cosa) * 0.3048 - converFactorY;
-                                double newz3 = (listap[k].linepoint[3].Z + offsetInfo.m_projOffset.zBias) * 0.3048;
+                                double newz3 = listap[k].linepoint[3].Z * 0.3048;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};;", newx3 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz3 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy3 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);

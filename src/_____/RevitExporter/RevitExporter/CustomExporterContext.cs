@@ -200,7 +200,7 @@ namespace RevitExporter
                 if (!isExport)
                 {
                     m_curElement = null;
-                    return RenderNodeAction.Proceed;
+                    return RenderNodeAction.Skip;
                 }
 
                 m_curCategoryName = category.Name;

@@ -133,6 +133,22 @@ namespace RevitExportUSX
         private string txtqwbeforevalue = "";
         public bool customerrb = false;
         public bool classicrd = true;
+
+        private Dictionary<int, Dictionary<string, string>> m_propertymap = new Dictionary<int, Dictionary<string, string>>();   //各级别的值域映射
+        private List<string> m_levelDefinition = new List<string>();                //分级定义
+        private List<string> ListExportCategory = new List<string>();               //导出模型的大类
+        private List<string> ListPropertyCategory = new List<string>();             //导出属性的大类
+        private Dictionary<string, int> dicspactialset = new Dictionary<string, int>(); //图层特性（地下、室内）
+        private string Filename = string.Empty;                                     //bimprj文件路径
+        private string texturepath = "";                                            //纹理配置文件路径
+        private string propertypath = "";                                           //属性配置文件路径
+        private bool btnFamilyFisttime = true;
+        private bool btnPageFamilyFirst = true;
+        private bool btnColorFirsttime = true;
+        private bool propertyset = true;
+        private bool SpecialitySet = true;
+        private bool IsColorAndTexture = true;                                      //是否需要加载颜色与纹理表格
+        private Dictionary<Color, Color> OldColorAndNewColor = new Dictionary<Color, Color>();
         private System.ComponentModel.IContainer components = null;
         #endregion
 
@@ -684,7 +700,7 @@ namespace RevitExportUSX
         /// <param name="e"></param>
         private void PageFile_CloseFromNext(object sender, VEWizardUI.Wizard.PageEventArgs e)
         {
-            if (comboBoxExportType.SelectedIndex == 1)
+            if (comboBoxExportType.SelectedIndex == 0)
             {
                 //获取颜色编辑状态
                 for (int i = 0; i < dataGridViewColor.RowCount; i++)
