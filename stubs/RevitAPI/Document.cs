@@ -29,12 +29,9 @@ namespace Autodesk.Revit.DB
         private readonly List<LinkNode> m_links = new List<LinkNode>();
         private int m_nextId = 100;
 
-        public Document(string title = "") { Title = title; }
-
-        public string Title { get; }
         public View ActiveView { get; set; }
         public BindingMap ParameterBindings { get; } = new BindingMap();
-        public ProjectLocation ActiveProjectLocation { get; set; } = new ProjectLocation(new ProjectPosition(0, 0, 0, 0));
+        public ProjectLocation ActiveProjectLocation { get; set; } = new ProjectLocation(new ProjectPosition(0, 0));
 
         /// <summary>Adds an element to the model and gives it the next id.</summary>
         public T Add<T>(T element) where T : Element
@@ -146,15 +143,13 @@ namespace Autodesk.Revit.DB
 
     public class ProjectPosition
     {
-        public ProjectPosition(double eastWest, double northSouth, double elevation, double angle)
+        public ProjectPosition(double eastWest, double northSouth)
         {
-            EastWest = eastWest; NorthSouth = northSouth; Elevation = elevation; Angle = angle;
+            EastWest = eastWest; NorthSouth = northSouth;
         }
 
         public double EastWest { get; }
         public double NorthSouth { get; }
-        public double Elevation { get; }
-        public double Angle { get; }
     }
 
     public class ProjectLocation
@@ -221,8 +216,6 @@ namespace Autodesk.Revit.DB
     public class ParameterSet : IEnumerable<Parameter>
     {
         private readonly List<Parameter> m_parameters = new List<Parameter>();
-
-        public int Size { get { return m_parameters.Count; } }
 
         public bool Insert(Parameter parameter)
         {

@@ -119,7 +119,6 @@ namespace Autodesk.Revit.DB
         public int NumberOfPoints { get { return m_mesh.Vertices.Count; } }
         public int NumberOfFacets { get { return m_mesh.NumTriangles; } }
         public int NumberOfUVs { get { return NumberOfPoints; } }
-        public int NumberOfNormals { get { return 1; } }
 
         public IList<XYZ> GetPoints() { return m_mesh.Vertices.ToList(); }
 

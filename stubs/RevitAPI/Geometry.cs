@@ -159,16 +159,13 @@ namespace Autodesk.Revit.DB
         {
             XYZ d = point - m_origin;
             UV uv = new UV(d.DotProduct(m_xVector), d.DotProduct(m_yVector));
-            XYZ onFace = m_origin + m_xVector * uv.U + m_yVector * uv.V;
-            return new IntersectionResult { UVPoint = uv, XYZPoint = onFace, Distance = (point - onFace).GetLength() };
+            return new IntersectionResult { UVPoint = uv };
         }
     }
 
     public class IntersectionResult
     {
         public UV UVPoint { get; internal set; }
-        public XYZ XYZPoint { get; internal set; }
-        public double Distance { get; internal set; }
     }
 
     public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }

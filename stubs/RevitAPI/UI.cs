@@ -22,25 +22,19 @@ namespace Autodesk.Revit.Attributes
     [AttributeUsage(AttributeTargets.Class)]
     public class TransactionAttribute : Attribute
     {
-        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-
-        public TransactionMode Mode { get; }
+        public TransactionAttribute(TransactionMode mode) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class RegenerationAttribute : Attribute
     {
-        public RegenerationAttribute(RegenerationOption option) { Option = option; }
-
-        public RegenerationOption Option { get; }
+        public RegenerationAttribute(RegenerationOption option) { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public class JournalingAttribute : Attribute
     {
-        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
-
-        public JournalingMode Mode { get; }
+        public JournalingAttribute(JournalingMode mode) { }
     }
 }
 
@@ -81,9 +75,7 @@ namespace Autodesk.Revit.UI
     {
         private readonly List<RibbonItem> m_items = new List<RibbonItem>();
 
-        internal RibbonPanel(string name) { Name = name; }
-
-        public string Name { get; }
+        internal RibbonPanel(string name) { }
 
         public RibbonItem AddItem(PushButtonData itemData)
         {
@@ -99,19 +91,15 @@ namespace Autodesk.Revit.UI
     {
         public PushButtonData(string name, string text, string assemblyName, string className)
         {
-            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
+            AssemblyName = assemblyName; ClassName = className;
         }
 
-        public string Name { get; }
-        public string Text { get; }
         public string AssemblyName { get; }
         public string ClassName { get; }
     }
 
     public class RibbonItem
     {
-        public string Name { get; protected set; }
-        public string ItemText { get; protected set; }
         public string ToolTip { get; set; }
         /// <summary>An ImageSource in Revit; object here so that the stand-in needs no WPF.</summary>
         public object ToolTipImage { get; set; }
@@ -121,7 +109,7 @@ namespace Autodesk.Revit.UI
     {
         internal PushButton(PushButtonData data)
         {
-            Name = data.Name; ItemText = data.Text; AssemblyName = data.AssemblyName; ClassName = data.ClassName;
+            AssemblyName = data.AssemblyName; ClassName = data.ClassName;
         }
 
         /// <summary>The assembly and the IExternalCommand class that the button runs.</summary>

@@ -50,7 +50,7 @@ namespace RevitHost
         /// <summary>Three walls and a floor with parameters and a material, and a 3D view.</summary>
         static Document OpenModel()
         {
-            Document doc = new Document("Example");
+            Document doc = new Document();
             Asset asset = new Asset("Generic");
             AppearanceAssetElement appearance = doc.Add(new AppearanceAssetElement(asset));
             Material concrete = doc.Add(new Material { Name = "混凝土", Color = new Color(180, 180, 170), AppearanceAssetId = appearance.Id });

@@ -16,7 +16,7 @@ namespace RevitExporter.Tests
     /// </summary>
     class TestModel : IDisposable
     {
-        public readonly Document Doc = new Document("model");
+        public readonly Document Doc = new Document();
         public readonly string Root = Path.Combine(Path.GetTempPath(), "usx" + Guid.NewGuid().ToString("N"));
         public readonly CommonData Data = new CommonData();
         public readonly RevitCommand Command = new RevitCommand();
