@@ -168,6 +168,7 @@ namespace RevitExporter.Tests
             Assert.Empty(data.dicUserSElectProp);
             Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "确定")));
             F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水 地下
+            F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水 室内
             Next();
             Next();
             Next();
@@ -181,7 +182,7 @@ namespace RevitExporter.Tests
             Assert.NotNull(Xml(".rn").SelectSingleNode("/Xml/PropertyList"));
             Assert.Equal(EXPORT_TYPE.TYPE_PROPERTY, data.m_exportType);
             Assert.Equal(new[] { "建筑", "给水" }, data.m_propAssemblySet[0].m_desPropWords);
-            Assert.Equal(new[] { 1, 3 }, data.m_propAssemblySet.Select(pa => pa.m_structureProp));
+            Assert.Equal(new[] { 1, 2 }, data.m_propAssemblySet.Select(pa => pa.m_structureProp));
             Assert.Equal("JZ", data.dicUserSElectProp["专业"].Single(kv => kv.Key == "建筑").Value);
             Assert.Single(data.dicUserSElectProp);
         }

@@ -25,7 +25,7 @@ namespace RevitExportUSX
                 }
                 if (dataGridViewSpacitalSet.Rows[m].Cells[2].Value.ToString().ToLower().Trim().Equals("true"))
                 {
-                    if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().Trim().Equals("true"))
+                    if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().ToLower().Trim().Equals("true"))
                     {
                         if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
@@ -42,7 +42,7 @@ namespace RevitExportUSX
                 }
                 else
                 {
-                    if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().Trim().Equals("true"))
+                    if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().ToLower().Trim().Equals("true"))
                     {
                         if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
