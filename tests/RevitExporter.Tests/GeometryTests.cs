@@ -32,11 +32,7 @@ namespace RevitExporter.Tests
         [Fact]
         public void InstanceExportedToUsx()
         {
-            CommonData.m_elementSet.Clear();
-            PropertyLevel.LevelName.Clear();
-            CustomExporterContext.listap.Clear();
-            CustomExporterContext.liststr.Clear();
-            CustomExporterContext.lstvalu.Clear();
+            TestModel.ResetScan();
             string root = Path.Combine(Path.GetTempPath(), "usx" + Guid.NewGuid().ToString("N"));
             string folder = Path.Combine(root, "QIANG");
             Directory.CreateDirectory(folder);

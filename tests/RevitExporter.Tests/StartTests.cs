@@ -31,8 +31,7 @@ namespace RevitExporter.Tests
         [Fact]
         public void ExecuteStopsAtTheHardwareKeyCheck()
         {
-            CommonData.m_elementSet.Clear();
-            PropertyLevel.LevelName.Clear();
+            TestModel.ResetScan();
             Document doc = new Document();
             doc.ParameterBindings.Insert(new Definition("楼层", BuiltInParameterGroup.PG_TEXT));
             Element wall = doc.Add(new Element { Category = new Category("墙") });

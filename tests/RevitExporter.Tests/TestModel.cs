@@ -25,11 +25,7 @@ namespace RevitExporter.Tests
 
         public TestModel()
         {
-            CommonData.m_elementSet.Clear();
-            CustomExporterContext.listap.Clear();
-            CustomExporterContext.liststr.Clear();
-            CustomExporterContext.lstvalu.Clear();
-            PropertyLevel.LevelName.Clear();
+            ResetScan();
             // what Execute's loop over ParameterBindings leaves: the shared text parameters (PG_TEXT)
             PropertyLevel.LevelName.AddRange(new[] { "区域", "楼层" });
 
@@ -78,6 +74,16 @@ namespace RevitExporter.Tests
             Set(decalType, "说明", StorageType.String, W1.Id.ToString());
             Set(decalType, "URL", StorageType.String, Decal);
             Doc.ActiveView = Doc.Add(new View3D());
+        }
+
+        /// <summary>Empties the static lists that a scan and an export fill.</summary>
+        public static void ResetScan()
+        {
+            CommonData.m_elementSet.Clear();
+            CustomExporterContext.listap.Clear();
+            CustomExporterContext.liststr.Clear();
+            CustomExporterContext.lstvalu.Clear();
+            PropertyLevel.LevelName.Clear();
         }
 
         /// <summary>GetUiInputInfo, as Execute calls it before the wizard.</summary>
