@@ -401,15 +401,12 @@ namespace RevitExportUSX
                         return;
                     }
                 }
-                this.DialogResult = DialogResult.OK;
                 /*保存页面信息*/
                 comdata.m_isColour = cbIsColor.Checked;
                 comdata.m_isProjPolygon = checkboxSpetialPlogon.Checked;
 
                 comdata.m_exportPath = txtOutPutPath.Text; //输出文件夹
 
-
-                this.DialogResult = DialogResult.OK;
 
                 Dictionary<int, string> dic = new Dictionary<int, string>();
                 if (comboBoxExportType.SelectedIndex == 1)
@@ -622,7 +619,7 @@ namespace RevitExportUSX
                         comdata.BigNumZ = 0.0;
                     }
                 }
-
+                this.DialogResult = DialogResult.OK;
             }
             catch (Exception ex)
             {

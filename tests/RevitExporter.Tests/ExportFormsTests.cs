@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using System.Xml;
 using RevitExporter._04_Data;
@@ -13,7 +14,8 @@ using Xunit;
 
 namespace RevitExporter.Tests
 {
-    // The wizard is shown (not ShowDialog) and driven through its Next button; each modal window met is closed by a timer and counted.
+    // The wizard is opened with ShowDialog, as Execute opens it, and driven from a timer through its Next button;
+    // each modal window met meanwhile is closed by a second timer and counted.
     public class ExportFormsTests : IDisposable
     {
         readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -38,10 +40,23 @@ namespace RevitExporter.Tests
         void Click(string button) => F<Button>(button).PerformClick();
         XmlDocument Xml(string ext) { var d = new XmlDocument(); d.Load(Path.Combine(m_out, "proj" + ext)); return d; }
 
-        void Open(CommonData data)
+        // Shows the wizard modally, runs steps once it is up, closes it if they leave it open; returns its result.
+        DialogResult Run(CommonData data, Action steps)
         {
             m_form = new ExportForms(data);
-            m_form.Show();
+            Exception failure = null;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                try { steps(); } catch (Exception ex) { failure = ex; }
+                if (m_form.Visible) m_form.Close();
+            };
+            timer.Start();
+            DialogResult result = m_form.ShowDialog();
+            timer.Dispose();
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
+            return result;
         }
 
         // Runs act; each modal window that opens meanwhile is answered (closed by default); returns how many there were.
@@ -77,38 +92,38 @@ namespace RevitExporter.Tests
             data.AddCategoryInfo(wall);
             data.AddCategoryInfo(new CategoryInfo("门"));
             data.m_oldColorAndNewColor.Add(red, red);
-            Open(data);
+            Assert.Equal(DialogResult.OK, Run(data, () =>
+            {
+                Next();
+                var categories = F<DataGridView>("dataGridViewCategory");
+                foreach (DataGridViewRow row in categories.Rows) row.Cells[1].Value = false;
+                Next(1);   // 至少选择一个
+                Assert.True(F<WizardPage>("PageFamily").Visible);
+                categories.Rows[0].Cells[1].Value = true;
+                categories.Rows[0].Cells[2].Value = true;
+                Next();
+                Click("btnSelectAll");
+                Next();
+                // what the colour and file dialogs of PageFile put in the grids
+                var colors = F<DataGridView>("dataGridViewColor");
+                colors.Rows[0].Cells[2].Style.BackColor = blue;
+                colors.Rows[0].Cells[2].Tag = blue.ToArgb();
+                F<DataGridView>("TextureAndColordataGridView").Rows[0].Cells[2].Value = newTex;
+                Next();
+                var names = F<DataGridView>("dataGridView1");
+                Assert.Equal("结构材质属", names.Rows[0].Cells[1].Value);
+                Next(1);   // 15 bytes: too long
+                names.Rows[0].Cells[1].Value = "";
+                Next(1);
+                Assert.True(F<WizardPage>("PageShpName").Visible);
+                names.Rows[0].Cells[1].Value = "材质";
+                Next();
+                Next();
+                F<TextBox>("txtBigNumX").Text = "1.5";
+                F<TextBox>("txtOutPutPath").Text = m_out;
+                Next();
+            }));
 
-            Next();
-            var categories = F<DataGridView>("dataGridViewCategory");
-            foreach (DataGridViewRow row in categories.Rows) row.Cells[1].Value = false;
-            Next(1);   // 至少选择一个
-            Assert.True(F<WizardPage>("PageFamily").Visible);
-            categories.Rows[0].Cells[1].Value = true;
-            categories.Rows[0].Cells[2].Value = true;
-            Next();
-            Click("btnSelectAll");
-            Next();
-            // what the colour and file dialogs of PageFile put in the grids
-            var colors = F<DataGridView>("dataGridViewColor");
-            colors.Rows[0].Cells[2].Style.BackColor = blue;
-            colors.Rows[0].Cells[2].Tag = blue.ToArgb();
-            F<DataGridView>("TextureAndColordataGridView").Rows[0].Cells[2].Value = newTex;
-            Next();
-            var names = F<DataGridView>("dataGridView1");
-            Assert.Equal("结构材质属", names.Rows[0].Cells[1].Value);
-            Next(1);   // 15 bytes: too long
-            names.Rows[0].Cells[1].Value = "";
-            Next(1);
-            Assert.True(F<WizardPage>("PageShpName").Visible);
-            names.Rows[0].Cells[1].Value = "材质";
-            Next();
-            Next();
-            F<TextBox>("txtBigNumX").Text = "1.5";
-            F<TextBox>("txtOutPutPath").Text = m_out;
-            Next();
-
-            Assert.Equal(DialogResult.OK, m_form.DialogResult);
             string bimprj = File.ReadAllText(Path.Combine(m_out, "proj.bimprj"));
             Assert.Contains("<family>墙</family>", bimprj);
             Assert.DoesNotContain("门", bimprj);
@@ -144,40 +159,41 @@ namespace RevitExporter.Tests
                 pa.m_surPropWords.AddRange(words);
                 data.m_propAssemblySet.Add(pa);
             }
-            Open(data);
-
-            F<ComboBox>("comboBoxExportType").SelectedIndex = 1;
-            Next();
-            var level1 = F<ComboBox>("comboBoxLevel1");
-            F<ComboBox>("comboBoxLevel2").SelectedItem = "系统";
-            level1.SelectedItem = "专业";
-            Click("btnOK");
-            Assert.True(MyWizard.NextEnabled);
-            level1.SelectedIndex = -1;   // 二级 without 一级
-            Assert.False(MyWizard.NextEnabled);
-            level1.SelectedItem = "专业";
-            Assert.True(MyWizard.NextEnabled);
-            Action<Form, string> map = (f, button) =>
+            Assert.Equal(DialogResult.OK, Run(data, () =>
             {
-                var grid = f.Controls.OfType<DataGridView>().Single();
-                Assert.Equal(4, grid.RowCount);
-                grid.Rows.Cast<DataGridViewRow>().Single(r => "建筑".Equals(r.Cells[1].Value)).Cells[2].Value = "JZ";
-                f.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
-            };
-            Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "取消")));
-            Assert.Empty(data.dicUserSElectProp);
-            Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "确定")));
-            F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水 地下
-            F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水 室内
-            Next();
-            Next();
-            Next();
-            Next();
-            F<TextBox>("txtOutPutPath").Text = m_out;
-            Next();
+                F<ComboBox>("comboBoxExportType").SelectedIndex = 1;
+                Next();
+                var level1 = F<ComboBox>("comboBoxLevel1");
+                F<ComboBox>("comboBoxLevel2").SelectedItem = "系统";
+                level1.SelectedItem = "专业";
+                Click("btnOK");
+                Assert.True(MyWizard.NextEnabled);
+                level1.SelectedIndex = -1;   // 二级 without 一级
+                Assert.False(MyWizard.NextEnabled);
+                level1.SelectedItem = "专业";
+                Assert.True(MyWizard.NextEnabled);
+                Action<Form, string> map = (f, button) =>
+                {
+                    var grid = f.Controls.OfType<DataGridView>().Single();
+                    Assert.Equal(4, grid.RowCount);
+                    grid.Rows.Cast<DataGridViewRow>().Single(r => "建筑".Equals(r.Cells[1].Value)).Cells[2].Value = "JZ";
+                    f.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+                };
+                Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "取消")));
+                Assert.Empty(data.dicUserSElectProp);
+                Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "确定")));
+                F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水 地下
+                F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水 室内
+                Next();
+                Next();
+                Next();
+                Next();
+                F<TextBox>("txtOutPutPath").Text = m_out;
+                Next();
+            }));
 
-            Assert.Equal(DialogResult.OK, m_form.DialogResult);
             Assert.Equal(new[] { "专业", "系统" }, Xml(".fm").SelectNodes("/Xml/LevelGrid/Level").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new[] { "建筑", "结构" }, Xml(".fm").SelectNodes("//FieldMap[@Level='0']/Field/@original").Cast<XmlNode>().Select(n => n.Value));
             Assert.NotNull(Xml(".af").SelectSingleNode("/Xml/Category[@Name='墙']"));
             Assert.NotNull(Xml(".rn").SelectSingleNode("/Xml/PropertyList"));
             Assert.Equal(EXPORT_TYPE.TYPE_PROPERTY, data.m_exportType);
