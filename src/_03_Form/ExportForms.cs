@@ -351,12 +351,12 @@ namespace RevitExportUSX
                         }
                         else
                         {
-                            if (item.m_surPropWords.Count > lvl.Count)
+                            if (lvl.Count > 0 && item.m_surPropWords.Count > lvl.Max())
                             {
                                 string connectSur = "";
                                 for (int k = 0; k < lvl.Count; k++)
                                 {
-                                    connectSur =connectSur+ item.m_surPropWords[k]+"_";
+                                    connectSur =connectSur+ item.m_surPropWords[lvl[k]]+"_";
                                 }
                                 connectSur = connectSur.Substring(0, connectSur.Length - 1);
                                 if (replaceDictionary.Keys.Contains(connectSur))
@@ -582,8 +582,10 @@ namespace RevitExportUSX
 
         private void dataGridViewCategory_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
-            SolidBrush b = new SolidBrush(this.dataGridViewCategory.RowHeadersDefaultCellStyle.ForeColor);
-            e.Graphics.DrawString((e.RowIndex + 1).ToString(System.Globalization.CultureInfo.CurrentUICulture), this.dataGridViewCategory.DefaultCellStyle.Font, b, e.RowBounds.Location.X + 20, e.RowBounds.Location.Y + 4);
+            using (SolidBrush b = new SolidBrush(this.dataGridViewCategory.RowHeadersDefaultCellStyle.ForeColor))
+            {
+                e.Graphics.DrawString((e.RowIndex + 1).ToString(System.Globalization.CultureInfo.CurrentUICulture), this.dataGridViewCategory.DefaultCellStyle.Font, b, e.RowBounds.Location.X + 20, e.RowBounds.Location.Y + 4);
+            }
 
         }
 
@@ -862,6 +864,7 @@ namespace RevitExportUSX
                 for (int i = 0; i < dataGridViewColor.Rows.Count; i++)
                 {
                     dataGridViewColor.Rows[i].Cells[2].Style.BackColor=Color.Transparent;
+                    dataGridViewColor.Rows[i].Cells[2].Tag = null;
                 }
             }
         }

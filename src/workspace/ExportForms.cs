@@ -172,7 +172,7 @@ namespace RevitExportUSX
                             }
                             else
                             {
-                                if (propassembly.m_surPropWords.Count <= indexlev.Count)
+                                if (indexlev.Count == 0 || propassembly.m_surPropWords.Count <= indexlev.Max())
                                 {
                                     continue;
                                 }
@@ -180,7 +180,7 @@ namespace RevitExportUSX
                                 string propfenjiname = "";
                                 for (int i = 0; i < indexlev.Count; i++)
                                 {
-                                    propfenjiname += propassembly.m_surPropWords[i] + "_";
+                                    propfenjiname += propassembly.m_surPropWords[indexlev[i]] + "_";
                                 }
                                 propfenjiname = propfenjiname.Substring(0, propfenjiname.Length - 1);
                                 if (string.IsNullOrEmpty(propfenjiname))
@@ -473,9 +473,9 @@ namespace RevitExportUSX
                                 string propfenjiname = "";
                                 for (int i = 0; i < indexlev.Count; i++)
                                 {
-                                    if (propassembly.m_surPropWords.Count > i)
+                                    if (propassembly.m_surPropWords.Count > indexlev[i])
                                     {
-                                        propfenjiname += propassembly.m_surPropWords[i] + "_";
+                                        propfenjiname += propassembly.m_surPropWords[indexlev[i]] + "_";
                                     }
                                 }
 
@@ -558,14 +558,14 @@ namespace RevitExportUSX
 
                     Filename = comdata.m_exportPath + "\\" + revit_filename + ".bimprj";
                     FileStream fs = new FileStream(Filename, FileMode.Create);
-                    StreamWriter sw = new StreamWriter(fs);
+                    StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.GetEncoding("GB2312"));
                     sw.WriteLine("<?xml version=\"1.0\" encoding=\"GB2312\"?>");
-                    sw.WriteLine("<bimproject name=\"" + Path.GetFileNameWithoutExtension(Filename) + "\">");
+                    sw.WriteLine("<bimproject name=\"" + System.Security.SecurityElement.Escape(Path.GetFileNameWithoutExtension(Filename)) + "\">");
                     for (int i = 0; i < dataGridViewCategory.RowCount; i++)
                     {
                         if ((bool)dataGridViewCategory.Rows[i].Cells[1].EditedFormattedValue)
                         {
-                            sw.WriteLine("  <family>" + dataGridViewCategory.Rows[i].Cells[0].Value + "</family>");
+                            sw.WriteLine("  <family>" + System.Security.SecurityElement.Escape(dataGridViewCategory.Rows[i].Cells[0].Value as string) + "</family>");
                         }
                     }
                     sw.WriteLine("</bimproject>");
@@ -735,11 +735,11 @@ namespace RevitExportUSX
 
                 if (bCheckBoxISUnderGround_AllCheck())
                 {
-                    checkBoxProperty.Checked = true;
+                    cbxpropIsUnderground.Checked = true;
                 }
                 else
                 {
-                    checkBoxProperty.Checked = false;
+                    cbxpropIsUnderground.Checked = false;
                 }
             }
             else if (e.ColumnIndex == 3 && e.RowIndex != -1)

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
@@ -21,6 +23,7 @@ namespace RevitExporter.Tests
         readonly string m_dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         readonly string m_out;
         ExportForms m_form;
+        HttpListener m_web;
 
         public ExportFormsTests()
         {
@@ -31,6 +34,7 @@ namespace RevitExporter.Tests
         public void Dispose()
         {
             m_form?.Dispose();
+            m_web?.Close();
             Directory.Delete(m_dir, true);
         }
 
@@ -60,7 +64,7 @@ namespace RevitExporter.Tests
         }
 
         // Runs act; each modal window that opens meanwhile is answered (closed by default); returns how many there were.
-        static int Modal(Action act, Action<Form> answer = null)
+        internal static int Modal(Action act, Action<Form> answer = null)
         {
             int seen = 0;
             var timer = new Timer { Interval = 50 };
@@ -77,21 +81,52 @@ namespace RevitExporter.Tests
             return seen;
         }
 
+        // Serves body to GET and HEAD on this machine until disposed; url is its address.
+        static HttpListener Serve(byte[] body, out string url)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            url = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            var server = new HttpListener();
+            server.Prefixes.Add(url);
+            server.Start();
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext c = server.GetContext();
+                        if (c.Request.HttpMethod == "GET") c.Response.OutputStream.Write(body, 0, body.Length);
+                        c.Response.Close();
+                    }
+                }
+                catch (Exception) { }   // stopped
+            }) { IsBackground = true }.Start();
+            return server;
+        }
+
         [Fact]
         public void ByCategoryRunWritesFilesAndReplacements()
         {
-            Color red = Color.FromArgb(200, 0, 0), blue = Color.FromArgb(0, 0, 200);
-            string oldTex = Path.Combine(m_dir, "old.png"), newTex = Path.Combine(m_dir, "new.png");
+            Color red = Color.FromArgb(200, 0, 0), blue = Color.FromArgb(0, 0, 200), green = Color.FromArgb(0, 200, 0);
+            string oldTex = Path.Combine(m_dir, "old.png"), newTex = Path.Combine(m_dir, "new.png"), webTex;
             new Bitmap(2, 2).Save(oldTex, ImageFormat.Png);
             var wall = new CategoryInfo("墙");
             wall.AddParamInfo("名称");
             wall.AddParamInfo("结构材质属性名");
+            wall.AddParamInfo("长(m)");
             wall.m_colorLst.Add(red);
+            wall.m_colorLst.Add(green);
             wall.m_textureSet.Add(oldTex, oldTex);
             var data = new CommonData();
             data.AddCategoryInfo(wall);
             data.AddCategoryInfo(new CategoryInfo("门"));
             data.m_oldColorAndNewColor.Add(red, red);
+            data.m_oldColorAndNewColor.Add(green, green);
+            m_web = Serve(File.ReadAllBytes(oldTex), out webTex);
+            wall.m_textureSet.Add(webTex, webTex);
             Assert.Equal(DialogResult.OK, Run(data, () =>
             {
                 Next();
@@ -104,14 +139,21 @@ namespace RevitExporter.Tests
                 Next();
                 Click("btnSelectAll");
                 Next();
-                // what the colour and file dialogs of PageFile put in the grids
+                var textures = F<DataGridView>("TextureAndColordataGridView");
+                Assert.IsAssignableFrom<Image>(textures.Rows[1].Cells[1].Value);   // the web texture's picture
+                // what the colour and file dialogs of PageFile put in the grids; 清空 takes green's back
                 var colors = F<DataGridView>("dataGridViewColor");
+                colors.Rows[1].Cells[2].Style.BackColor = blue;
+                colors.Rows[1].Cells[2].Tag = blue.ToArgb();
+                F<ComboBox>("cbxReplaceType").SelectedIndex = 1;
+                Click("btnClaear");
                 colors.Rows[0].Cells[2].Style.BackColor = blue;
                 colors.Rows[0].Cells[2].Tag = blue.ToArgb();
-                F<DataGridView>("TextureAndColordataGridView").Rows[0].Cells[2].Value = newTex;
+                textures.Rows[0].Cells[2].Value = newTex;
                 Next();
                 var names = F<DataGridView>("dataGridView1");
                 Assert.Equal("结构材质属", names.Rows[0].Cells[1].Value);
+                Assert.Equal("长m", names.Rows[1].Cells[1].Value);
                 Next(1);   // 15 bytes: too long
                 names.Rows[0].Cells[1].Value = "";
                 Next(1);
@@ -124,10 +166,8 @@ namespace RevitExporter.Tests
                 Next();
             }));
 
-            string bimprj = File.ReadAllText(Path.Combine(m_out, "proj.bimprj"));
-            Assert.Contains("<family>墙</family>", bimprj);
-            Assert.DoesNotContain("门", bimprj);
-            Assert.Equal(new[] { "名称", "结构材质属性名" }, Xml(".af").SelectNodes("/Xml/Category[@Name='墙']/Property").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new[] { "墙" }, Xml(".bimprj").SelectNodes("/bimproject/family").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new[] { "名称", "结构材质属性名", "长(m)" }, Xml(".af").SelectNodes("/Xml/Category[@Name='墙']/Property").Cast<XmlNode>().Select(n => n.InnerText));
             Assert.Equal("材质", Xml(".rn").SelectSingleNode("//Property[PropertyOldName='结构材质属性名']/PropertyNewName").InnerText);
             Assert.Equal(newTex, Xml(".texture").SelectSingleNode("//Category[@Name='墙']/TexturePath[@OldPath='" + oldTex + "']").InnerText);
             Assert.Equal(EXPORT_TYPE.TYPE_CATEGORY, data.m_exportType);
@@ -136,7 +176,9 @@ namespace RevitExporter.Tests
             Assert.True(data.IsExport("墙", "结构材质属性名"));
             Assert.False(data.IsExport("门"));
             Assert.Equal("材质", data.m_invalidPropNameSet["结构材质属性名"]);
+            Assert.Equal("长m", data.m_invalidPropNameSet["长(m)"]);
             Assert.Equal(blue, data.m_oldColorAndNewColor[red]);
+            Assert.Equal(green, data.m_oldColorAndNewColor[green]);
             Assert.Equal(newTex, data.GetTexturePath("墙", oldTex));
             Assert.Equal(1.5, data.BigNumX);
         }
@@ -145,7 +187,7 @@ namespace RevitExporter.Tests
         public void ByPropertyRunWritesLevelsAndValueMap()
         {
             PropertyLevel.LevelName.Clear();
-            PropertyLevel.LevelName.AddRange(new[] { "专业", "系统" });
+            PropertyLevel.LevelName.AddRange(new[] { "专业", "系统", "楼层", "系统_楼层" });
             var data = new CommonData();
             var wall = new CategoryInfo("墙");
             wall.AddParamInfo("专业");
@@ -153,7 +195,8 @@ namespace RevitExporter.Tests
             data.AddCategoryInfo(wall);
             data.dicpublicprop.Add("专业", 0);
             data.dicpublicprop.Add("系统", 0);
-            foreach (var words in new[] { new[] { "建筑", "给水" }, new[] { "结构", "排水" } })
+            data.dicpublicprop.Add("系统_楼层", 0);
+            foreach (var words in new[] { new[] { "建筑", "给水", "1F", "给水_1F" }, new[] { "结构", "排水", "2F", "排水_2F" } })
             {
                 var pa = new PropAssembly();
                 pa.m_surPropWords.AddRange(words);
@@ -166,7 +209,9 @@ namespace RevitExporter.Tests
                 var level1 = F<ComboBox>("comboBoxLevel1");
                 F<ComboBox>("comboBoxLevel2").SelectedItem = "系统";
                 level1.SelectedItem = "专业";
+                F<ComboBox>("comboBoxLevel3").SelectedItem = "系统_楼层";   // the values of 系统 and 楼层 joined
                 Click("btnOK");
+                Assert.Equal("建筑/给水/给水_1F", F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[0].Value);
                 Assert.True(MyWizard.NextEnabled);
                 level1.SelectedIndex = -1;   // 二级 without 一级
                 Assert.False(MyWizard.NextEnabled);
@@ -175,15 +220,15 @@ namespace RevitExporter.Tests
                 Action<Form, string> map = (f, button) =>
                 {
                     var grid = f.Controls.OfType<DataGridView>().Single();
-                    Assert.Equal(4, grid.RowCount);
+                    Assert.Equal(6, grid.RowCount);
                     grid.Rows.Cast<DataGridViewRow>().Single(r => "建筑".Equals(r.Cells[1].Value)).Cells[2].Value = "JZ";
                     f.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
                 };
                 Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "取消")));
                 Assert.Empty(data.dicUserSElectProp);
                 Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "确定")));
-                F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水 地下
-                F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水 室内
+                F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水/给水_1F 地下
+                F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水/排水_2F 室内
                 Next();
                 Next();
                 Next();
@@ -192,12 +237,12 @@ namespace RevitExporter.Tests
                 Next();
             }));
 
-            Assert.Equal(new[] { "专业", "系统" }, Xml(".fm").SelectNodes("/Xml/LevelGrid/Level").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal(new[] { "专业", "系统", "系统_楼层" }, Xml(".fm").SelectNodes("/Xml/LevelGrid/Level").Cast<XmlNode>().Select(n => n.InnerText));
             Assert.Equal(new[] { "建筑", "结构" }, Xml(".fm").SelectNodes("//FieldMap[@Level='0']/Field/@original").Cast<XmlNode>().Select(n => n.Value));
             Assert.NotNull(Xml(".af").SelectSingleNode("/Xml/Category[@Name='墙']"));
             Assert.NotNull(Xml(".rn").SelectSingleNode("/Xml/PropertyList"));
             Assert.Equal(EXPORT_TYPE.TYPE_PROPERTY, data.m_exportType);
-            Assert.Equal(new[] { "建筑", "给水" }, data.m_propAssemblySet[0].m_desPropWords);
+            Assert.Equal(new[] { "建筑", "给水", "给水_1F" }, data.m_propAssemblySet[0].m_desPropWords);
             Assert.Equal(new[] { 1, 2 }, data.m_propAssemblySet.Select(pa => pa.m_structureProp));
             Assert.Equal("JZ", data.dicUserSElectProp["专业"].Single(kv => kv.Key == "建筑").Value);
             Assert.Single(data.dicUserSElectProp);

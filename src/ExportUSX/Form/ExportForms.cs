@@ -130,6 +130,7 @@ namespace RevitExportUSX
                             if (item.Key.Equals(TextureAndColordataGridView.Rows[i].Cells[4].Value.ToString()))
                             {
                                 TextureAndColordataGridView.Rows[i].Cells[2].Value = item.Value.ToString();
+                                (TextureAndColordataGridView.Rows[i].Cells[3].Value as Image)?.Dispose();
                                 TextureAndColordataGridView.Rows[i].Cells[3].Value = Image.FromFile(item.Value.ToString());
                             }
 
@@ -172,8 +173,7 @@ namespace RevitExportUSX
                     {
                         string NewField = kv.Key.Replace("(", string.Empty);
                         NewField = NewField.Replace(")", string.Empty);
-                        row["NewField"] = kv.Key.ToString();
-                        continue;
+                        row["NewField"] = NewField;
                     }
                     dt.Rows.Add(row);
                 }
@@ -255,7 +255,6 @@ namespace RevitExportUSX
                         return;
                     }
                 }
-                DialogResult = DialogResult.OK;
 
                 //导出路径
                 comdata.m_isColour = cbIsColor.Checked;
@@ -263,7 +262,6 @@ namespace RevitExportUSX
                 comdata.m_exportPath = txtOutPutPath.Text;
 
                 //判断导出格式
-                DialogResult = DialogResult.OK;
                 Dictionary<int, string> m_layerdefinition = new Dictionary<int, string>();
                 if (comboBoxExportType.SelectedIndex == 0)
                 {
@@ -319,9 +317,9 @@ namespace RevitExportUSX
                                 //遍历当前配置的二维以上的集合
                                 for (int j = 0; j < layerCode.Count; j++)
                                 {
-                                    if (pa.m_surPropWords.Count > j)
+                                    if (pa.m_surPropWords.Count > layerCode[j])
                                     {
-                                        key += pa.m_surPropWords[j] + "_";
+                                        key += pa.m_surPropWords[layerCode[j]] + "_";
                                     }
                                 }
                                 if (key.Length > 1) key = key.Substring(0, key.Length - 1);
@@ -404,15 +402,15 @@ namespace RevitExportUSX
 
                     Filename = comdata.m_exportPath + "\\" + revit_filename + ".bimprj";
                     FileStream fs = new FileStream(Filename, FileMode.Create);
-                    StreamWriter sw = new StreamWriter(fs);
+                    StreamWriter sw = new StreamWriter(fs, Encoding.GetEncoding("GB2312"));
                     sw.WriteLine("<?xml version=\"1.0\" encoding=\"GB2312\"?>");
-                    sw.WriteLine("<bimproject name=" + "\"" + Path.GetFileNameWithoutExtension(Filename) + "\"" + ">");  //追加内容，WriteLine会进行换行，Write不会进行换行
+                    sw.WriteLine("<bimproject name=" + "\"" + System.Security.SecurityElement.Escape(Path.GetFileNameWithoutExtension(Filename)) + "\"" + ">");  //追加内容，WriteLine会进行换行，Write不会进行换行
                     for (int i = 0; i < dataGridViewCategory.RowCount; i++)
                     {
                         bool bCellTempProvalue2 = (bool)dataGridViewCategory.Rows[i].Cells[1].EditedFormattedValue;
                         if (bCellTempProvalue2)
                         {
-                            sw.WriteLine("  <" + "family" + ">" + dataGridViewCategory.Rows[i].Cells[0].Value + "</" + "family" + ">");
+                            sw.WriteLine("  <" + "family" + ">" + System.Security.SecurityElement.Escape(dataGridViewCategory.Rows[i].Cells[0].Value as string) + "</" + "family" + ">");
 
                         }
                     }
@@ -468,7 +466,7 @@ namespace RevitExportUSX
                         comdata.BigNumZ = 0;
                     }
                 }
-
+                DialogResult = DialogResult.OK;
             }
             catch (Exception err)
             {
@@ -614,7 +612,12 @@ namespace RevitExportUSX
             if (Encoding.Default.GetByteCount(control.Text.Trim()) > 10)//中文算两个字符
             {
                 MessageBox.Show("最大长度不超过 10 个字符！");
-                control.Text = control.Text.Trim().Substring(0, 5);
+                string text = control.Text.Trim();
+                while (Encoding.Default.GetByteCount(text) > 10)
+                {
+                    text = text.Substring(0, text.Length - 1);
+                }
+                control.Text = text;
                 control.SelectionStart = control.Text.Length;
                 control.Focus();
             }
@@ -686,7 +689,11 @@ namespace RevitExportUSX
                         {
                             return;
                         }
-                        DeleteDir(dialog.SelectedPath);
+                        if (!DeleteDir(dialog.SelectedPath))
+                        {
+                            MessageBox.Show("导出文件夹中的数据无法全部删除，请重新选择！");
+                            return;
+                        }
                     }
                     txtOutPutPath.Text = dialog.SelectedPath;
                 }

@@ -514,6 +514,10 @@ namespace RevitExportUSX
                     {
                         flag = false;
                     }
+                    if (flag)
+                    {
+                        break;
+                    }
                 }
             }
             return flag;
@@ -590,7 +594,10 @@ namespace RevitExportUSX
                             {
                                 int n = this.TextureAndColordataGridView.Rows.Add();
                                 this.TextureAndColordataGridView.Rows[n].Cells[0].Value = categoryInfo.m_name;
-                                this.TextureAndColordataGridView.Rows[n].Cells[1].Value = Image.FromFile(texture);
+                                using (System.Net.WebClient client = new System.Net.WebClient())
+                                {
+                                    this.TextureAndColordataGridView.Rows[n].Cells[1].Value = Image.FromStream(new MemoryStream(client.DownloadData(texture)));
+                                }
                                 this.TextureAndColordataGridView.Rows[n].Cells[4].Value = texture;
                             }
                         }
@@ -677,6 +684,7 @@ namespace RevitExportUSX
                 {
                     ret = true;
                 }
+                s.Close();
             }
             catch (System.Net.WebException ex)
             {
