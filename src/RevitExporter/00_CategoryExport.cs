@@ -150,6 +150,10 @@ namespace RevitExporter
                         foreach (GeometryObject geomObj in geomElement)
                         {
                             Curve curve = geomObj as Curve;
+                            if (null == curve)
+                            {
+                                continue;
+                            }
                             if (!IsExist(lstxyz, curve.GetEndPoint(0)))
                             {
                                 lstxyz.Add(curve.GetEndPoint(0));
@@ -360,6 +364,7 @@ namespace RevitExporter
         }
         public void OnLinkEnd(LinkNode pNode)
         {
+            m_doc = m_mainDoc;
         }
         public RenderNodeAction OnFaceBegin(FaceNode pNode)
         {

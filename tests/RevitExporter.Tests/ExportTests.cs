@@ -34,6 +34,13 @@ namespace RevitExporter.Tests
         [Fact]
         public void ExportByCategory()
         {
+            // W1 and W2 end with a blue and a red triangle inside their face; a note named after W1 waits in the folder
+            ElementId red = m.W1.GetMaterialIds(false).Single(), blue = m.F1.GetMaterialIds(false).First();
+            foreach (Element w in new[] { m.W1, m.W2 })
+                w.AddGeometry(new Mesh(new[] { XYZ.Zero, new XYZ(1, 0, 0), new XYZ(0, 0, 1) }, new[] { 0, 1, 2 }, blue),
+                    new Mesh(new[] { new XYZ(1, 0, 0), new XYZ(2, 0, 0), new XYZ(1, 0, 1) }, new[] { 0, 1, 2 }, red));
+            Directory.CreateDirectory(Dir("QIANG"));
+            File.WriteAllText(Dir("QIANG", m.W1.Id + ".txt"), "");
             m.Scan();
             m.Choose(EXPORT_TYPE.TYPE_CATEGORY);
             m.Export();
@@ -47,9 +54,9 @@ namespace RevitExporter.Tests
             Assert.Equal(new[] { "QIANG 1 0", "LOUBAN 2 0" }, prj.Elements("Sonlayer").Select(e => string.Join(" ", e.Attributes().Select(a => a.Value))));
 
             // W2 stands at W1's place: not exported; C1, of a category left out, adds nothing to W1
-            Assert.Equal(Names(new[] { m.W1.Id + ".usx", m.W3.Id + ".usx", m.W4.Id + ".usx", "Stamp_200_50_50_255.jpg", "decal.png" }),
+            Assert.Equal(Names(new[] { m.W1.Id + ".txt", m.W1.Id + ".usx", m.W3.Id + ".usx", m.W4.Id + ".usx", "Stamp_200_50_50_255.jpg", "Stamp_0_0_255_128.png", "decal.png" }),
                 Names(Directory.GetFiles(wall).Where(p => !Path.GetFileName(p).StartsWith("QIANG."))));
-            Assert.Equal(new[] { 6 + 4, 2 + 2 }, Counts(wall, m.W1));
+            Assert.Equal(new[] { 6 + 3 + 3 + 4, 2 + 1 + 1 + 2 }, Counts(wall, m.W1));
             Assert.Equal(new[] { 6, 2 }, Counts(wall, m.W3));
             Assert.Equal(new[] { 3 + 3, 1 + 1 }, Counts(floor, m.F1));
             string[] w1 = File.ReadAllLines(Path.Combine(wall, m.W1.Id + ".usx"));
@@ -57,6 +64,8 @@ namespace RevitExporter.Tests
             string[] corners = { "-0.6952;0.3528;-1.9695;,", "-0.3904;0.3528;-1.9695;,", "-0.3904;0.6576;-1.9695;,", "-0.6952;0.6576;-1.9695;;" };
             Assert.Equal(corners, w1.Skip(Array.IndexOf(w1, corners[0])).Take(4));
             Assert.Contains("      \"decal.png\";", w1);
+            // materials red, blue and the decal's; the faces: red, red, blue, red, then the decal's two
+            Assert.Equal(new[] { "3;", "6;", "0,", "0,", "1,", "0,", "2,", "2;" }, w1.SkipWhile(l => l != "MeshMaterialList mtls {").Skip(1).Take(8));
             Assert.Contains("      \"Stamp_200_50_50_255.jpg\";", w1);
             Assert.Equal(Names(new[] { m.F1.Id + ".usx", "Stamp_0_0_255_128.png", "Stamp_tex.jpg" }),
                 Names(Directory.GetFiles(floor).Where(p => !Path.GetFileName(p).StartsWith("LOUBAN."))));
@@ -69,6 +78,18 @@ namespace RevitExporter.Tests
             Assert.Equal(3, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(wall, "QIANG.dbf")), 4));
             Assert.Equal(1, BitConverter.ToInt32(File.ReadAllBytes(Path.Combine(floor, "LOUBAN.dbf")), 4));
             Assert.Equal(new[] { "X : 1.000000", "Y : 2.000000", "Z : 3.000000" }, File.ReadAllLines(Dir("坐标偏移.txt")));
+        }
+
+        [Fact]
+        public void AnElementThatFailsLeavesNothingInTheNext()
+        {
+            // W2 stands off W1; W1's decal picture has gone, so W1's export stops with a message
+            ((FamilyInstance)m.W2).Transform = Transform.CreateTranslation(new XYZ(5, 0, 0));
+            File.Delete(m.Decal);
+            m.Scan();
+            m.Choose(EXPORT_TYPE.TYPE_CATEGORY);
+            Assert.Equal(1, ExportFormsTests.Modal(m.Export));
+            Assert.Equal(new[] { 6, 2 }, Counts(Dir("QIANG"), m.W2));
         }
 
         [Fact]

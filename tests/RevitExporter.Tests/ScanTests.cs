@@ -16,6 +16,7 @@ namespace RevitExporter.Tests
         [Fact]
         public void ScanFindsCategoriesPropertiesMaterialsDecalAndTiling()
         {
+            m.D1.AddGeometry(new Face(XYZ.Zero, XYZ.BasisX, XYZ.BasisZ));   // beside its four lines
             CommonData d = m.Scan();
             Assert.Equal(new[] { "家具", "墙", "楼板", "贴花" }, d.m_categoryInfo.Select(c => c.m_name));
             CategoryInfo wall = d.m_categoryInfo[1], floor = d.m_categoryInfo[2];

@@ -43,7 +43,7 @@ namespace RevitExporter
                     try
                     {
                         List<View3D> t_lstView = new List<View3D>((((from View3D v in new FilteredElementCollector(doc).OfClass(typeof(View3D)) where v.CanBePrinted && !v.IsTemplate select v))));
-                        if (t_lstView.Count == 0)
+                        if (t_lstView.Count == 0 || !(doc.ActiveView is View3D))
                         {
                             throw new Exception("当前项目不存在三维视图，无法导出！");
                         }
@@ -149,8 +149,7 @@ namespace RevitExporter
                 }
 
                 string exportPath = _exportFilePath;
-                string[] path = exportPath.Split(new char[] { '\\', '/' });
-                string path3 = path[path.Length - 1];
+                string path3 = Path.GetFileNameWithoutExtension(exportPath);
                 string path2 = _exportFilePath + "\\" + path3 + ".bimprj";
                 if (File.Exists(path2))
                 {
@@ -375,12 +374,14 @@ namespace RevitExporter
         {
             CommonData.m_elementSet.Clear();
             IExportContext context = new CategoryExport(doc,uiapp);
-            CustomExporter t_exporter = new CustomExporter(doc, context);
-            t_exporter.IncludeGeometricObjects = false;
-            t_exporter.ShouldStopOnError = true;
-            View t_view = doc.ActiveView;
-            View3D view = t_view as View3D;
-            t_exporter.Export(view);
+            using (CustomExporter t_exporter = new CustomExporter(doc, context))
+            {
+                t_exporter.IncludeGeometricObjects = false;
+                t_exporter.ShouldStopOnError = true;
+                View t_view = doc.ActiveView;
+                View3D view = t_view as View3D;
+                t_exporter.Export(view);
+            }
         }
 
         private bool HasGeometryObj(Element ele)
@@ -532,7 +533,7 @@ namespace RevitExporter
                 {
                     t_CategoryInfo.m_paramNameLst.Add(new ParamInfo(name, false));
                 }
-                List<MATERIAL_ASSET_INFO> matInfoGroup = materialInfo[cateName];
+                List<MATERIAL_ASSET_INFO> matInfoGroup = materialInfo.ContainsKey(cateName) ? materialInfo[cateName] : new List<MATERIAL_ASSET_INFO>();
                 foreach (MATERIAL_ASSET_INFO matInfoEle in matInfoGroup)
                 {
                     t_CategoryInfo.AddMaterialInfo(matInfoEle);
@@ -586,7 +587,8 @@ namespace RevitExporter
 
             if (propLevelParam.ContainsKey("属性结构"))
             {
-                int structureV = Convert.ToInt16(propLevelParam["属性结构"]);
+                int structureV;
+                int.TryParse(propLevelParam["属性结构"], out structureV);
                 curProp.m_structureProp = structureV <= 3 && structureV >= 0 ? structureV : 0;
             }
             commonData.m_propAssemblySet.Add(curProp);

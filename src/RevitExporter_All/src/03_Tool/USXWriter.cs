@@ -11,37 +11,38 @@ namespace RevitExporter._03_Tool
     {
         public void CreateUsxFile(string exportPath,string id, RevitExporter._04_Data.UsxData usxData, OffsetInfo offsetInfo, List<applique> lsapi,double pyX,double pyY,double pyZ)
         {
-            FileStream fStream = new FileStream(exportPath, FileMode.Create);
-            StreamWriter sWriter = new StreamWriter(fStream);
-
-            CreateUsxHeader(sWriter);
-            List<applique> listap = new List<applique>();
-            sWriter.WriteLine("Mesh mesh_"+id+ " {");
-            foreach (applique app in lsapi)
+            using (FileStream fStream = new FileStream(exportPath, FileMode.Create))
+            using (StreamWriter sWriter = new StreamWriter(fStream))
             {
-                if (app.EleId.ToString().Equals(id))
+                CreateUsxHeader(sWriter);
+                List<applique> listap = new List<applique>();
+                sWriter.WriteLine("Mesh mesh_"+id+ " {");
+                foreach (applique app in lsapi)
                 {
-                    listap.Add(app);
-                }
-            }
-            //将贴图复制到和usx文件所在的路径一致
-            if (listap != null && listap.Count > 0)
-            {
-                foreach (applique ap in listap)
-                {
-                    applique a = ap as applique;
-                    if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath)))
+                    if (app.EleId.ToString().Equals(id))
                     {
-                        File.Copy(a.TeaturesPath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath));
+                        listap.Add(app);
                     }
                 }
+                //将贴图复制到和usx文件所在的路径一致
+                if (listap != null && listap.Count > 0)
+                {
+                    foreach (applique ap in listap)
+                    {
+                        applique a = ap as applique;
+                        if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath)))
+                        {
+                            File.Copy(a.TeaturesPath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath));
+                        }
+                    }
+                }
+                WriteLocationData(sWriter, usxData, offsetInfo,listap,pyX,pyY,pyZ);
+                WriteMaterialData(sWriter, usxData, listap);
+                sWriter.WriteLine("}");
+                sWriter.Flush();
+                sWriter.Close();
+                fStream.Close();
             }
-            WriteLocationData(sWriter, usxData, offsetInfo,listap,pyX,pyY,pyZ);
-            WriteMaterialData(sWriter, usxData, listap);
-            sWriter.WriteLine("}");
-            sWriter.Flush();
-            sWriter.Close();
-            fStream.Close();
         }
 
         /// <summary>
@@ -442,8 +443,8 @@ namespace RevitExporter._03_Tool
                                     }
                                     else
                                     {
-                                        sw.WriteLine((usxData.m_materials.MeshMaterialList[i].m_index + j + 1).ToString() + ",");
-                                        sw.WriteLine((usxData.m_materials.MeshMaterialList[i].m_index + j + 1).ToString() + ";");
+                                        sw.WriteLine((materialNum + j).ToString() + ",");
+                                        sw.WriteLine((materialNum + j).ToString() + ";");
                                     }
                                 }
                             }
@@ -456,8 +457,8 @@ namespace RevitExporter._03_Tool
                                 }
                                 else
                                 {
-                                    sw.WriteLine((usxData.m_materials.MeshMaterialList[i].m_index + j + 1).ToString() + ",");
-                                    sw.WriteLine((usxData.m_materials.MeshMaterialList[i].m_index + j + 1).ToString() + ",");
+                                    sw.WriteLine((materialNum + j).ToString() + ",");
+                                    sw.WriteLine((materialNum + j).ToString() + ",");
                                 }
                             }
                         }

@@ -187,14 +187,14 @@ namespace RevitExporter
                 //FBX文件，直接返回模型图元对象，进行中心点偏移计算
                 if(m_commonData.m_exportFileType == RevitExporter._04_Data.EXPORT_FILE_TYPE.FILE_FBX)
                 {
-                    CENTER_BIAS += CENTER_BIAS;
+                    CENTER_BIAS += 0.0001;
                     m_allElementCenterPts.Add(element.Id.ToString(), new RevitExporter._04_Data.STVector(CENTER_BIAS,CENTER_BIAS,0));
                     return RenderNodeAction.Proceed;
                 }
 
 
                 Category category = element.Category;
-                string categoryName = category.Name;
+                string categoryName = (null != category) ? category.Name : String.Empty;
                 bool isExport = m_commonData.IsExport(categoryName, "非法");
                 //跳过非导出图元
                 if (!isExport)
@@ -243,17 +243,17 @@ namespace RevitExporter
                         ExportToUsx();
                     }
                 }
-                
-
-                //成员数据清除
-                m_usxData.ClearExportData();
-                m_curCategoryName = String.Empty;
-                m_curElement = null;
-
             }
             catch (Exception e)
             {
                 MessageBox.Show("OnElementEnd:" + e.Message.ToString());
+            }
+            finally
+            {
+                //成员数据清除
+                m_usxData.ClearExportData();
+                m_curCategoryName = String.Empty;
+                m_curElement = null;
             }
         }
 
@@ -338,7 +338,7 @@ namespace RevitExporter
                 //获取材质颜色信息
                 Color color = (docMaterial != null) ? docMaterial.Color : node.Color;
                 //获取材质透明度信息
-                double transparency = (docMaterial != null) ? docMaterial.Transparency : node.Transparency;
+                double transparency = (docMaterial != null) ? docMaterial.Transparency : node.Transparency * 100.0;
                 //材料标记ID
                 RevitExporter._04_Data.MaterialInfo mInfo = new RevitExporter._04_Data.MaterialInfo();
                 mInfo.m_id = node.MaterialId;
@@ -609,6 +609,7 @@ namespace RevitExporter
             catch (Exception e)
             {
                 MessageBox.Show(e.Message.ToString());
+                return String.Empty;
             }
 
             return exportFileName;
@@ -633,6 +634,8 @@ namespace RevitExporter
                 if (type == 1) bmp.Save(desFilePath, ImageFormat.Png);
                 else bmp.Save(desFilePath, ImageFormat.Jpeg);
                 g.Dispose();//释放资源
+                b.Dispose();
+                bmp.Dispose();
             }
         }
         /// <summary>  
@@ -872,7 +875,7 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v1.U, v1.V, -m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            getRoteUV2(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
@@ -899,7 +902,7 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v2.U, v2.V, -m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            getRoteUV2(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
@@ -926,7 +929,7 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v3.U, v3.V, -m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            getRoteUV2(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
@@ -1332,8 +1335,14 @@ namespace RevitExporter
                     {
                         continue;
                     }
-                    m_shpData[shpFileName].m_allKindOfPropName.Add(item);
-                    propInfo.Add(item, HideProps.list[item]);
+                    if (!m_shpData[shpFileName].m_allKindOfPropName.Contains(item))
+                    {
+                        m_shpData[shpFileName].m_allKindOfPropName.Add(item);
+                    }
+                    if (!propInfo.ContainsKey(item))
+                    {
+                        propInfo.Add(item, HideProps.list[item]);
+                    }
                 }
             }
 
@@ -1707,15 +1716,18 @@ namespace RevitExporter
             foreach (var file in fileLst)
             {
                 //查找完全匹配项目   匹配字符个数
-                if (String.Compare(file.Name, 0, name, 0, name.Length) == 0)
+                if (String.Compare(file.Name, 0, name, 0, name.Length) == 0 && file.Extension == ".usx")
                 {
                     //如果大于原字符个数，则计数
                     if (file.Name.Length > name.Length + 4)//计数匹配原始文件名的数量
                     {
                         //得到带后缀的部分除去文件名主体，得到计数差值
                         string strSn = Path.GetFileNameWithoutExtension(file.FullName).Substring(name.Length);
-                        int sn = Convert.ToInt32(strSn);
-                        maxIndex = maxIndex < sn ? sn : maxIndex;
+                        int sn;
+                        if (int.TryParse(strSn, out sn))
+                        {
+                            maxIndex = maxIndex < sn ? sn : maxIndex;
+                        }
 
                     }
                     else if (file.Name.Length == name.Length + 4)//以前保存过一个文件
