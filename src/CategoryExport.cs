@@ -118,7 +118,7 @@ namespace RevitExporter
 
                 if (flag)
                 {
-                    if (!IsExist2(CustomExporterContext.listap, pNode.IntegerValue))
+                    if (!HasApplique(CustomExporterContext.listap, pNode.IntegerValue))
                     {
                         //获取几何信息选项
                         Options options = GeometryOption();                        
@@ -137,7 +137,7 @@ namespace RevitExporter
 
                         if (!string.IsNullOrEmpty(dicp["URL"]))
                         {
-                            ap.TeaturesPath = dicp["URL"];
+                            ap.TexturePath = dicp["URL"];
                         }
                         else
                         {
@@ -221,9 +221,9 @@ namespace RevitExporter
                                 CustomExporterContext.ParseProperty(m_doc, pType, ref dicp);
                                 if (!string.IsNullOrEmpty(dicp["注释"]))
                                 {
-                                    if (!CustomExporterContext.liststr.ContainsKey(pNode.IntegerValue))
+                                    if (!CustomExporterContext.commentValues.ContainsKey(pNode.IntegerValue))
                                     {
-                                        CustomExporterContext.liststr.Add(pNode.IntegerValue, dicp["注释"]);
+                                        CustomExporterContext.commentValues.Add(pNode.IntegerValue, dicp["注释"]);
                                         foreach (Parameter pInstance in element.Parameters)
                                         {
                                             BuiltInParameterGroup builtIns = pInstance.Definition.ParameterGroup;
@@ -236,7 +236,7 @@ namespace RevitExporter
                                                 {
                                                     if (!string.IsNullOrEmpty(dicp["长"]))
                                                     {
-                                                        CustomExporterContext.lstvalu.Add(pNode.IntegerValue, Convert.ToDouble(dicp["长"]));
+                                                        CustomExporterContext.lengthValues.Add(pNode.IntegerValue, Convert.ToDouble(dicp["长"]));
                                                     }
                                                     break;
                                                 }
@@ -245,7 +245,7 @@ namespace RevitExporter
                                     }
                                     else
                                     {
-                                        CustomExporterContext.liststr[pNode.IntegerValue] = dicp["注释"];
+                                        CustomExporterContext.commentValues[pNode.IntegerValue] = dicp["注释"];
                                     }
                                 }
                             }
@@ -318,7 +318,7 @@ namespace RevitExporter
         /// <param name="lstap">集合</param>
         /// <param name="elId">构件ID</param>
         /// <returns>true or false</returns>
-        public bool IsExist2(List<applique> lstap,int elId)
+        public bool HasApplique(List<applique> lstap,int elId)
         {
             bool flag = false;
             foreach (applique ap in lstap)

@@ -25,9 +25,9 @@ namespace RevitExporter
         public static List<applique> listap = new List<applique>();
         public static Log lg = new Log();
         
-        public static Dictionary<int, string> liststr = new Dictionary<int, string>();
-        public static Dictionary<int, double> lstvalu = new Dictionary<int, double>();
-        public int GetElementId;
+        public static Dictionary<int, string> commentValues = new Dictionary<int, string>();
+        public static Dictionary<int, double> lengthValues = new Dictionary<int, double>();
+        public int m_curElementId;
         #endregion
 
 
@@ -173,7 +173,7 @@ namespace RevitExporter
         {
             try
             {
-                GetElementId = elementId.IntegerValue;
+                m_curElementId = elementId.IntegerValue;
                 Element element = m_curDoc.GetElement(elementId);
                 //跳过空对象或非模型类对象
                 if (null == element)
@@ -234,7 +234,7 @@ namespace RevitExporter
                 else
                 {
                     //针对当前构件进行去重复检查,去除重复构件
-                    bool isOk = IsElemnetUniqued(m_curElement);
+                    bool isOk = IsElementUnique(m_curElement);
                     if (isOk)
                     {
                         //获取构件信息
@@ -389,12 +389,12 @@ namespace RevitExporter
                 //多边形组
                 if (m_curMatAssetInfo.isRepeated)
                 {
-                    GetRepeateTexttureUV(node);
+                    GetRepeatedTextureUV(node);
 
                 }
                 else//自有材质，在材质文件夹中挑选合适的材质
                 {
-                    GetUnRepeateTextureUV(node);
+                    GetUnrepeatedTextureUV(node);
                 }
             }
             catch (Exception e)
@@ -532,10 +532,10 @@ namespace RevitExporter
 
             if (m_commonData.m_oldColorAndNewColor.ContainsKey(color))
             {
-                var newCorlor = m_commonData.m_oldColorAndNewColor[color];
-                if(!newCorlor.IsEmpty)
+                var newColor = m_commonData.m_oldColorAndNewColor[color];
+                if(!newColor.IsEmpty)
                 {
-                    color = newCorlor;
+                    color = newColor;
                 }
             }
 
@@ -565,12 +565,12 @@ namespace RevitExporter
             {
                 return String.Empty;
             }
-            var GUID = m_curElement.Id.IntegerValue.ToString();
-            if (!m_commonData.m_exportFilePath.ContainsKey(GUID))
+            var elementId = m_curElement.Id.IntegerValue.ToString();
+            if (!m_commonData.m_exportFilePath.ContainsKey(elementId))
             {
                 return String.Empty;
             }
-            var shpMtlPath = m_commonData.m_exportFilePath[GUID];
+            var shpMtlPath = m_commonData.m_exportFilePath[elementId];
             string desFilePath = Path.Combine(shpMtlPath, fileName);//生成的纹理路径
             CreateTexture(desFilePath, color, type);
 
@@ -592,12 +592,12 @@ namespace RevitExporter
             try
             {
                 //根据当前图片ID,获取其对应存储的路径
-                var GUID = m_curElement.Id.ToString();
-                if (!m_commonData.m_exportFilePath.ContainsKey(GUID))
+                var elementId = m_curElement.Id.ToString();
+                if (!m_commonData.m_exportFilePath.ContainsKey(elementId))
                 {
                     return String.Empty;
                 }
-                var shpMtlPath = m_commonData.m_exportFilePath[GUID];
+                var shpMtlPath = m_commonData.m_exportFilePath[elementId];
                 string desFilePath = Path.Combine(shpMtlPath, exportFileName);           
                 double angle = m_curMatAssetInfo.angle;              
 
@@ -832,7 +832,7 @@ namespace RevitExporter
         #endregion
 
         #region other
-        private void GetRepeateTexttureUV(PolymeshTopology node)
+        private void GetRepeatedTextureUV(PolymeshTopology node)
         {
             try
             {
@@ -875,11 +875,11 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
-                            getRoteUV2(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         }
 
@@ -902,11 +902,11 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
-                            getRoteUV2(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         }
 
@@ -929,11 +929,11 @@ namespace RevitExporter
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
                         if (normal.Z < 0)//分正反面
                         {
-                            getRoteUV2(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
                         }
                         else
                         {
-                            getRoteUV2(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         }
 
@@ -955,7 +955,7 @@ namespace RevitExporter
             }
         }
 
-        public void getRoteUV(double u, double v, double angle, ref double x, ref double y)
+        public void RotateUVInTile(double u, double v, double angle, ref double x, ref double y)
         {
 
             //弧度转换
@@ -1017,7 +1017,7 @@ namespace RevitExporter
 
         }
 
-        public void getRoteUV2(double u, double v, double angle, ref double x, ref double y, double zn)
+        public void RotateUV(double u, double v, double angle, ref double x, ref double y, double zn)
         {
             //根据方向求出旋转方向
             if (zn > 0)//正面，那么为顺时针旋转
@@ -1038,14 +1038,14 @@ namespace RevitExporter
         /// 无纹理多边形体处理  
         /// </summary>  
         /// <param name="node"></param>  
-        private void GetUnRepeateTextureUV(PolymeshTopology node)
+        private void GetUnrepeatedTextureUV(PolymeshTopology node)
         {
             try
             {
                 //三角面片,未重复
-                int number_of_triangles_per_polygon = 3;
+                int number_of_vertices_per_triangle = 3;
                 //采集的构件几何体顶点数据
-                int numberOfVertex = node.NumberOfFacets;
+                int numberOfTriangles = node.NumberOfFacets;
                 IList<XYZ> originalGeometryPoints = node.GetPoints();
                 XYZ normal = node.GetNormal(0);//用于旋转材质时候的方向判定
 
@@ -1053,27 +1053,27 @@ namespace RevitExporter
                 
                 //计算所有点的索引值
                 geometryCache.Points = new List<XYZ>(originalGeometryPoints);
-                geometryCache.Indicies = new List<Int32>(numberOfVertex * number_of_triangles_per_polygon);
+                geometryCache.Indices = new List<Int32>(numberOfTriangles * number_of_vertices_per_triangle);
                 
                 IList<PolymeshFacet> Facets = node.GetFacets();  
-                for (int i = 0; i < numberOfVertex; i++)
+                for (int i = 0; i < numberOfTriangles; i++)
                 {
                     //将材质添加到材质列表
                     //注意上一个相同材质会被复用多次
                     m_usxData.m_materials.MeshMaterialList.Add(m_usxData.m_materials.CurrentMaterial);
 
-                    geometryCache.Indicies.Add(Facets[i].V1);
-                    geometryCache.Indicies.Add(Facets[i].V2);
-                    geometryCache.Indicies.Add(Facets[i].V3);
+                    geometryCache.Indices.Add(Facets[i].V1);
+                    geometryCache.Indices.Add(Facets[i].V2);
+                    geometryCache.Indices.Add(Facets[i].V3);
 
                 }
                 geometryCache.CalculateNormals();
 
                 //list   根据构件ID导出
-                if (liststr.Count > 0 && liststr.Keys.Contains(GetElementId) && lstvalu.Keys.Contains(GetElementId))
+                if (commentValues.Count > 0 && commentValues.Keys.Contains(m_curElementId) && lengthValues.Keys.Contains(m_curElementId))
                 {
                     geometryCache.CalculateUVs(
-                       false, false, Convert.ToInt32(liststr[GetElementId]), lstvalu[GetElementId]);
+                       false, false, Convert.ToInt32(commentValues[m_curElementId]), lengthValues[m_curElementId]);
                 }
                 else
                 {
@@ -1086,18 +1086,18 @@ namespace RevitExporter
 
                 //计算新的UV值和点的数据
                 //在新UV值的填充下，原先的点的数值需要调整
-                int numberOfIndicies = geometryCache.Indicies.Count;
+                int numberOfIndices = geometryCache.Indices.Count;
 
 
                 //构建三角网格面片
-                for (int i = 0; i < numberOfIndicies; i += 3)
+                for (int i = 0; i < numberOfIndices; i += 3)
                 {
                     MeshVertices aMeshVerts = new MeshVertices();
 
                     //构建当前三角形面片的三个点
                     for (int j = 0; j < 3; j++)
                     {
-                        int index = geometryCache.Indicies[i + j];
+                        int index = geometryCache.Indices[i + j];
                         XYZ point = geometryCache.Points[index];
                         point = m_trans.ApplyTransform(point);
                         STVector v1 = new STVector(point);
@@ -1110,7 +1110,7 @@ namespace RevitExporter
                         {
                             double tempU = 0.0;
                             double tempV = 0.0;
-                            getRoteUV2(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
+                            RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                             v1.U = tempU;
                             v1.V = tempV;
@@ -1137,14 +1137,14 @@ namespace RevitExporter
         /// <param name="mesh"></param>  
         /// <param name="face"></param>  
         /// <param name="originPts"></param>  
-        private void GetRepeateTexttureUV(Mesh mesh, Face face, List<XYZ> originPts)
+        private void GetRepeatedTextureUV(Mesh mesh, Face face, List<XYZ> originPts)
         {
             //三角面片,未重复
-            int number_of_triangles_per_polygon = 3;
+            int number_of_vertices_per_triangle = 3;
             //采集的构件几何体顶点数据           
-            int numberOfVertex = mesh.NumTriangles;
+            int numberOfTriangles = mesh.NumTriangles;
 
-            for (int i = 0; i < numberOfVertex; ++i)
+            for (int i = 0; i < numberOfTriangles; ++i)
             {
                 //将材质添加到材质列表
                 //注意上一个相同材质会被复用多次
@@ -1154,7 +1154,7 @@ namespace RevitExporter
                 }
 
                 MeshVertices aMeshVerts = new MeshVertices();
-                for (int j = 0; j < number_of_triangles_per_polygon; ++j)
+                for (int j = 0; j < number_of_vertices_per_triangle; ++j)
                 {
                     XYZ point = mesh.get_Triangle(i).get_Vertex(j);
 
@@ -1198,19 +1198,19 @@ namespace RevitExporter
         /// 计算不重复纹理坐标  
         /// </summary>  
         /// <param name="mesh"></param>  
-        private void GetUnRepeateTextureUV(Mesh mesh)
+        private void GetUnrepeatedTextureUV(Mesh mesh)
         {
             //三角面片,未重复
-            int number_of_triangles_per_polygon = 3;
+            int number_of_vertices_per_triangle = 3;
             //采集的构件几何体顶点数据           
-            int numberOfVertex = mesh.NumTriangles;
+            int numberOfTriangles = mesh.NumTriangles;
 
             //计算所有点的索引值
             RevitExportUSX.ExportedGeometry geometryCache = new RevitExportUSX.ExportedGeometry();
             geometryCache.Points = new List<XYZ>(mesh.Vertices);
-            geometryCache.Indicies = new List<Int32>(numberOfVertex * number_of_triangles_per_polygon);
+            geometryCache.Indices = new List<Int32>(numberOfTriangles * number_of_vertices_per_triangle);
 
-            for (int i = 0; i < numberOfVertex; ++i)
+            for (int i = 0; i < numberOfTriangles; ++i)
             {
                 //将材质添加到材质列表
                 //注意上一个相同材质会被复用多次
@@ -1220,9 +1220,9 @@ namespace RevitExporter
                 }
 
                 MeshTriangle meshTri = mesh.get_Triangle(i);
-                for (int j = 0; j < number_of_triangles_per_polygon; ++j)
+                for (int j = 0; j < number_of_vertices_per_triangle; ++j)
                 {
-                    geometryCache.Indicies.Add((int)meshTri.get_Index(j));
+                    geometryCache.Indices.Add((int)meshTri.get_Index(j));
                 }
             }
 
@@ -1233,17 +1233,17 @@ namespace RevitExporter
 
             //计算新的UV值和点的数据
             //在新UV值的填充下，原先的点的数值需要调整
-            int numberOfIndicies = geometryCache.Indicies.Count;
+            int numberOfIndices = geometryCache.Indices.Count;
 
             //构建新的三角形面片索引值
-            for (int i = 0; i < numberOfIndicies; i += 3)
+            for (int i = 0; i < numberOfIndices; i += 3)
             {
                 MeshVertices aMeshVerts = new MeshVertices();
 
                 //构建当前三角形面片的三个点
                 for (int j = 0; j < 3; j++)
                 {
-                    int index = geometryCache.Indicies[i + j];
+                    int index = geometryCache.Indices[i + j];
                     XYZ point = geometryCache.Points[index];
 
                     //将坐标点变换到指定的坐标系上，只能点类型偏移
@@ -1324,12 +1324,12 @@ namespace RevitExporter
             GetClassProperty(element, shpFileName, ref propInfo);
 
             
-            var HideProps = comdata.lstp.Find(hp => hp.Id.Equals(element.Id.IntegerValue.ToString()) &&
+            var hideProp = comdata.lstp.Find(hp => hp.Id.Equals(element.Id.IntegerValue.ToString()) &&
                 hp.CatName.Equals(element.Category.Name));
 
-            if (null!=HideProps)
+            if (null!=hideProp)
             {
-                foreach (var item in HideProps.list.Keys)
+                foreach (var item in hideProp.list.Keys)
                 {
                     if (!m_commonData.IsExport(element.Category.Name, item))
                     {
@@ -1341,7 +1341,7 @@ namespace RevitExporter
                     }
                     if (!propInfo.ContainsKey(item))
                     {
-                        propInfo.Add(item, HideProps.list[item]);
+                        propInfo.Add(item, hideProp.list[item]);
                     }
                 }
             }
@@ -1532,22 +1532,22 @@ namespace RevitExporter
         private void ExportToUsx()
         {
             //读取当前构件对应属性信息
-            string GUID = m_curElement.Id.ToString();
-            if (!m_commonData.m_exportFilePath.ContainsKey(GUID))
+            string elementId = m_curElement.Id.ToString();
+            if (!m_commonData.m_exportFilePath.ContainsKey(elementId))
             {
                 return;
             }
-            string dirPath = m_commonData.m_exportFilePath[GUID];
+            string dirPath = m_commonData.m_exportFilePath[elementId];
             //自由裁剪设置文件名
-            string freeFileName = GUID;
-            if (m_commonData.m_exportFileInfo.ContainsKey(GUID))
+            string freeFileName = elementId;
+            if (m_commonData.m_exportFileInfo.ContainsKey(elementId))
             {
                 //根据配置文件名，计算导出文件名
-                int propKindIndx = m_commonData.m_exportFileInfo[GUID].propIndx;
+                int propKindIndx = m_commonData.m_exportFileInfo[elementId].propIndx;
                 if (propKindIndx >= 0 && propKindIndx < m_commonData.m_propAssemblySet.Count)
                 {
                     List<string> propWords = m_commonData.m_propAssemblySet[propKindIndx].m_surPropWords;
-                    freeFileName = CreateUsxFileName(GUID, m_commonData.m_namingRule, m_commonData.m_nameSeparator, propWords);
+                    freeFileName = CreateUsxFileName(elementId, m_commonData.m_namingRule, m_commonData.m_nameSeparator, propWords);
                 }
             }
 
@@ -1557,30 +1557,30 @@ namespace RevitExporter
             //根据导出规则引进模式下，获取最后文件名
 
             #region  
-            string yy = "";
+            string valueName = "";
             string outPutType = System.IO.Path.GetExtension(usxFilePath);
-            if (!string.IsNullOrEmpty(m_commonData.modeexsoin))
+            if (!string.IsNullOrEmpty(m_commonData.m_namePrefix))
             {
                 string file = System.IO.Path.GetFileNameWithoutExtension(usxFilePath);
                 if (m_commonData.selectLst.Count > 0)
                 {
                     for (int i = 0; i < m_commonData.selectLst.Count; i++)
                     {
-                        if (m_commonData.dicpublicValue.ContainsKey(GUID))
+                        if (m_commonData.dicpublicValue.ContainsKey(elementId))
                         {
-                            Dictionary<string, string> dic = m_commonData.dicpublicValue[GUID];
+                            Dictionary<string, string> dic = m_commonData.dicpublicValue[elementId];
                             if (i == m_commonData.selectLst.Count - 1)
                             {
                                 if (dic.ContainsKey(m_commonData.selectLst[i]) && !string.IsNullOrEmpty(dic[m_commonData.selectLst[i]]))
                                 {
-                                    yy += dic[m_commonData.selectLst[i]];
+                                    valueName += dic[m_commonData.selectLst[i]];
                                 }
                             }
                             else
                             {
                                 if (dic.ContainsKey(m_commonData.selectLst[i]) && !string.IsNullOrEmpty(dic[m_commonData.selectLst[i]]))
                                 {
-                                    yy += dic[m_commonData.selectLst[i]] + "_";
+                                    valueName += dic[m_commonData.selectLst[i]] + "_";
                                 }
                             }
                         }
@@ -1588,20 +1588,20 @@ namespace RevitExporter
                     //循环获取数据添加标签
 
                 }
-                if (!string.IsNullOrEmpty(yy))
+                if (!string.IsNullOrEmpty(valueName))
                 {
-                    if (!System.IO.File.Exists(System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + m_commonData.modeexsoin + yy + outPutType))
+                    if (!System.IO.File.Exists(System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + m_commonData.m_namePrefix + valueName + outPutType))
                     {
-                        file = m_commonData.modeexsoin + yy + outPutType;
+                        file = m_commonData.m_namePrefix + valueName + outPutType;
                     }
                     else
                     {
-                        file = m_commonData.modeexsoin + file + outPutType;
+                        file = m_commonData.m_namePrefix + file + outPutType;
                     }
                 }
                 else
                 {
-                    file = m_commonData.modeexsoin + file + outPutType;
+                    file = m_commonData.m_namePrefix + file + outPutType;
                 }
                 usxFilePath = System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + file;
 
@@ -1614,21 +1614,21 @@ namespace RevitExporter
                 {
                     for (int i = 0; i < m_commonData.selectLst.Count; i++)
                     {
-                        if (m_commonData.dicpublicValue.ContainsKey(GUID))
+                        if (m_commonData.dicpublicValue.ContainsKey(elementId))
                         {
-                            Dictionary<string, string> dic = m_commonData.dicpublicValue[GUID];
+                            Dictionary<string, string> dic = m_commonData.dicpublicValue[elementId];
                             if (i == m_commonData.selectLst.Count - 1)
                             {
                                 if (dic.ContainsKey(m_commonData.selectLst[i]) && !string.IsNullOrEmpty(dic[m_commonData.selectLst[i]]))
                                 {
-                                    yy += dic[m_commonData.selectLst[i]];
+                                    valueName += dic[m_commonData.selectLst[i]];
                                 }
                             }
                             else
                             {
                                 if (dic.ContainsKey(m_commonData.selectLst[i]) && !string.IsNullOrEmpty(dic[m_commonData.selectLst[i]]))
                                 {
-                                    yy += dic[m_commonData.selectLst[i]] + "_";
+                                    valueName += dic[m_commonData.selectLst[i]] + "_";
                                 }
                             }
                         }
@@ -1636,20 +1636,20 @@ namespace RevitExporter
 
 
                 }
-                if (!string.IsNullOrEmpty(yy))
+                if (!string.IsNullOrEmpty(valueName))
                 {
-                    if (!System.IO.File.Exists(System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + m_commonData.modeexsoin + yy + outPutType))
+                    if (!System.IO.File.Exists(System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + m_commonData.m_namePrefix + valueName + outPutType))
                     {
-                        file = m_commonData.modeexsoin + yy + outPutType;
+                        file = m_commonData.m_namePrefix + valueName + outPutType;
                     }
                     else
                     {
-                        file = m_commonData.modeexsoin + file + outPutType;
+                        file = m_commonData.m_namePrefix + file + outPutType;
                     }
                 }
                 else
                 {
-                    file = m_commonData.modeexsoin + file + outPutType;
+                    file = m_commonData.m_namePrefix + file + outPutType;
                 }
                 usxFilePath = System.IO.Path.GetDirectoryName(usxFilePath) + "\\" + file;
             }
@@ -1752,7 +1752,7 @@ namespace RevitExporter
         /// </summary>
         /// <param name="element"></param>
         /// <returns></returns>
-        private bool IsElemnetUniqued(Element element)
+        private bool IsElementUnique(Element element)
         {
             if (null == element)
                 return false;
@@ -1779,7 +1779,7 @@ namespace RevitExporter
             }
 
             m_allUniqueElement[element.GetTypeId()].Add(centerPoint);
-            var elementKey = m_commonData.modeexsoin + element.Id.ToString();
+            var elementKey = m_commonData.m_namePrefix + element.Id.ToString();
             //获取中心点
 
             m_allElementCenterPts[elementKey] = centerPoint;

@@ -25,21 +25,21 @@ namespace RevitExporter
                 DLL_PATH = Path.GetDirectoryName(filePath);
 
                 //创建导出按扭
-                PushButtonData pushButton = new PushButtonData("CustomerExporter", "导出成USX", filePath, "RevitExporter.RevitCommand");
-                PushButton pushButtonData = ribbonPanel.AddItem(pushButton) as PushButton;
+                PushButtonData pushButtonData = new PushButtonData("CustomerExporter", "导出成USX", filePath, "RevitExporter.RevitCommand");
+                PushButton pushButton = ribbonPanel.AddItem(pushButtonData) as PushButton;
 
                 //logo 图标
                 string iconPath = Path.Combine(Path.GetDirectoryName(typeof(RevitApplication).Assembly.Location), "logo.png");
                 Uri iconUri = new Uri(iconPath, UriKind.Absolute);
                 BitmapImage iconBitmap = new BitmapImage(iconUri);
-                pushButtonData.LargeImage = iconBitmap;
+                pushButton.LargeImage = iconBitmap;
 
                 //帮助文档
                 string toolTipPath = Path.Combine(Path.GetDirectoryName(typeof(RevitApplication).Assembly.Location), "toolTip.bmp");
                 Uri iconToolTip = new Uri(toolTipPath, UriKind.Absolute);
                 BitmapImage iconTipBitmap = new BitmapImage(iconToolTip);
-                pushButtonData.ToolTip = "将三维视图另存为USX文件";
-                pushButtonData.ToolTipImage = iconTipBitmap;
+                pushButton.ToolTip = "将三维视图另存为USX文件";
+                pushButton.ToolTipImage = iconTipBitmap;
             }
             catch (Exception e)
             {

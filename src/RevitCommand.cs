@@ -165,7 +165,7 @@ namespace RevitExporter
                             //有子节点   
                             if (item.ChildNodes.Count > 0)
                             {
-                                getChildName(exportPath, item.Attributes[0].Value.ToString(), item, rootitem);
+                                RemoveEmptyLayers(exportPath, item.Attributes[0].Value.ToString(), item, rootitem);
                             }
                             else
                             {
@@ -189,24 +189,24 @@ namespace RevitExporter
                 return Result.Succeeded;
         }
 
-        public void getChildName(string path,string name, System.Xml.XmlNode node, System.Xml.XmlNode rootitem1)
+        public void RemoveEmptyLayers(string path,string name, System.Xml.XmlNode node, System.Xml.XmlNode rootitem)
         {
             foreach (XmlNode item in node.ChildNodes.Cast<XmlNode>().ToList())
             {
                 //有子节点
                 if (item.ChildNodes.Count > 0)
                 {
-                    getChildName(path, name + "\\" + item.Attributes[0].Value.ToString(),item,rootitem1);
+                    RemoveEmptyLayers(path, name + "\\" + item.Attributes[0].Value.ToString(),item,rootitem);
                 }
                 else
                 {
                     if (Directory.Exists(path + "\\"+name+"\\" + item.Attributes[0].Value.ToString()) && Directory.GetFiles(path + "\\" + name + "\\" + item.Attributes[0].Value.ToString()).Length == 0)
                     {
-                        delNode(item, rootitem1);
+                        delNode(item, rootitem);
                     }
                     else if (!Directory.Exists(path + "\\" + name + "\\" + item.Attributes[0].Value.ToString()))
                     {
-                        delNode(item, rootitem1);
+                        delNode(item, rootitem);
                     }
                 }
             }
@@ -480,13 +480,13 @@ namespace RevitExporter
             ICollection<ElementId> materialIds = element.GetMaterialIds(false);
             foreach (ElementId matId in materialIds)
             {
-                Material element3 = doc.GetElement(matId) as Material;
-                if (null == element3)
+                Material material = doc.GetElement(matId) as Material;
+                if (null == material)
                 {
                 }
                 else
                 {
-                    AppearanceAssetElement appearAsset = doc.GetElement(element3.AppearanceAssetId) as AppearanceAssetElement;
+                    AppearanceAssetElement appearAsset = doc.GetElement(material.AppearanceAssetId) as AppearanceAssetElement;
                     if (null == appearAsset)
                     {
                         continue;
@@ -498,9 +498,9 @@ namespace RevitExporter
                     ExportMaterialAsset.DumpAssetElement(ref info, renderingAsset);
                     if (string.IsNullOrEmpty(info.filePath))
                     {
-                        double dTransparency = element3.Transparency;
+                        double dTransparency = material.Transparency;
                         int alpha = Convert.ToByte((100 - dTransparency) / 100 * 255);
-                        info.color = System.Drawing.Color.FromArgb(alpha, element3.Color.Red, element3.Color.Green, element3.Color.Blue);
+                        info.color = System.Drawing.Color.FromArgb(alpha, material.Color.Red, material.Color.Green, material.Color.Blue);
 
                     }
 
@@ -604,9 +604,9 @@ namespace RevitExporter
                 {
                     string fileDic = string.Empty;
                     EXPORT_FILE_INFO info = commonData.m_exportFileInfo[key];
-                    string catgoryName = info.categoryName;
+                    string categoryName = info.categoryName;
 
-                    bool is_export = commonData.IsExport(catgoryName, "非法");
+                    bool is_export = commonData.IsExport(categoryName, "非法");
                     if (!is_export)
                     {
                         continue;
@@ -616,10 +616,10 @@ namespace RevitExporter
                     if (propIdx >= 0 && propIdx < commonData.m_propAssemblySet.Count)
                     {
                         List<string> desWordsSet = commonData.m_propAssemblySet[propIdx].m_desPropWords;
-                        if (commonData.dicUserSElectProp.Count>0) {
-                            foreach (string pr in commonData.dicUserSElectProp.Keys)
+                        if (commonData.dicUserSelectProp.Count>0) {
+                            foreach (string pr in commonData.dicUserSelectProp.Keys)
                             {
-                                Dictionary<string, string> dicuprop = commonData.dicUserSElectProp[pr];
+                                Dictionary<string, string> dicuprop = commonData.dicUserSelectProp[pr];
                                 for (int i = 0; i < desWordsSet.Count; i++)
                                 {
                                     if (!string.IsNullOrEmpty(desWordsSet[i]) && dicuprop.ContainsKey(desWordsSet[i]))
@@ -664,14 +664,14 @@ namespace RevitExporter
                 foreach (string key in commonData.m_exportFileInfo.Keys)
                 {
                     EXPORT_FILE_INFO info = commonData.m_exportFileInfo[key];
-                    string catgoryName = info.categoryName;
+                    string categoryName = info.categoryName;
 
-                    bool is_export = commonData.IsExport(catgoryName, "非法");
+                    bool is_export = commonData.IsExport(categoryName, "非法");
                     if (!is_export)
                     {
                         continue;
                     }
-                    string fileDic = EcanConvertToCh.convertCh(catgoryName);
+                    string fileDic = EcanConvertToCh.convertCh(categoryName);
                     string saveDic = Path.Combine(commonData.m_exportPath, fileDic);
                     commonData.m_exportFilePath[key] = saveDic;
                     if (!Directory.Exists(saveDic))

@@ -19,8 +19,8 @@ namespace RevitExporter
         public int EleId { get; set; }
         public List<XYZ> linepoint { get; set; }
         /// <summary>
-        /// 要素集路径
+        /// 贴图路径
         /// </summary>
-        public string TeaturesPath { get; set; }
+        public string TexturePath { get; set; }
     }
 }

@@ -393,7 +393,7 @@ namespace RevitExportUSX
 
                     //设置导出模式
                     comdata.m_exportFileType = EXPORT_FILE_TYPE.FILE_USX;
-                    comdata.modeexsoin = txtMxName.Text.Trim();
+                    comdata.m_namePrefix = txtMxName.Text.Trim();
 
                     #region 将USX命名和大类保存为bimproject列表文件
                     string path = comdata.m_exportPath;

@@ -549,7 +549,7 @@ namespace RevitExportUSX
                     }
 
                     comdata.m_exportFileType = EXPORT_FILE_TYPE.FILE_USX;
-                    comdata.modeexsoin = txtMxName.Text.Trim();
+                    comdata.m_namePrefix = txtMxName.Text.Trim();
 
                     string pathxml = comdata.m_exportPath;
 

@@ -11,7 +11,7 @@ namespace RevitExportUSX
     {
         public List<XYZ> Points = new List<XYZ>();
         //每三个索引为一个三角形
-        public List<Int32> Indicies = new List<Int32>();
+        public List<Int32> Indices = new List<Int32>();
         //每个点一个法线
         public List<XYZ> Normals = new List<XYZ>();
         //每个点一个UV，与Points同序
@@ -27,13 +27,13 @@ namespace RevitExportUSX
             {
                 sums[i] = XYZ.Zero;
             }
-            for (int i = 0; i < Indicies.Count; i += 3)
+            for (int i = 0; i < Indices.Count; i += 3)
             {
-                XYZ a = Points[Indicies[i]];
-                XYZ normal = (Points[Indicies[i + 1]] - a).CrossProduct(Points[Indicies[i + 2]] - a).Normalize();
+                XYZ a = Points[Indices[i]];
+                XYZ normal = (Points[Indices[i + 1]] - a).CrossProduct(Points[Indices[i + 2]] - a).Normalize();
                 for (int j = 0; j < 3; j++)
                 {
-                    sums[Indicies[i + j]] += normal;
+                    sums[Indices[i + j]] += normal;
                 }
             }
             Normals = new List<XYZ>(sums.Length);

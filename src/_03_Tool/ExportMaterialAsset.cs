@@ -239,10 +239,10 @@ namespace RevitExporter._03_Tool
                 }
                 else
                 {
-                    string k_MynamePath = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86)
+                    string texturesDir = Environment.GetFolderPath(Environment.SpecialFolder.CommonProgramFilesX86)
                         + Path.DirectorySeparatorChar + @"Autodesk Shared" + Path.DirectorySeparatorChar
                         + @"Materials" + Path.DirectorySeparatorChar + @"Textures";
-                    texturePath = Path.Combine(k_MynamePath, textureName);
+                    texturePath = Path.Combine(texturesDir, textureName);
                 }
                 if (Directory.Exists(Path.GetDirectoryName(texturePath)))
                 {

@@ -44,7 +44,7 @@ namespace RevitExporter._03_Tool
                     foreach (Dictionary<string, string> propInfo in data.m_allPropInfo)
                     {
                         //无中心点的构件（重复构件）不写记录
-                        string centerKey = commonData.modeexsoin + propInfo["Id"];
+                        string centerKey = commonData.m_namePrefix + propInfo["Id"];
                         if (!centers.ContainsKey(centerKey))
                         {
                             continue;

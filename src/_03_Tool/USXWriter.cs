@@ -9,7 +9,7 @@ namespace RevitExporter._03_Tool
 {
     class USXWriter
     {
-        public void CreateUsxFile(string exportPath,string id, RevitExporter._04_Data.UsxData usxData, OffsetInfo offsetInfo, List<applique> lsapi,double pyX,double pyY,double pyZ)
+        public void CreateUsxFile(string exportPath,string id, RevitExporter._04_Data.UsxData usxData, OffsetInfo offsetInfo, List<applique> appliques,double pyX,double pyY,double pyZ)
         {
             using (FileStream fStream = new FileStream(exportPath, FileMode.Create))
             using (StreamWriter sWriter = new StreamWriter(fStream))
@@ -17,7 +17,7 @@ namespace RevitExporter._03_Tool
                 CreateUsxHeader(sWriter);
                 List<applique> listap = new List<applique>();
                 sWriter.WriteLine("Mesh mesh_"+id+ " {");
-                foreach (applique app in lsapi)
+                foreach (applique app in appliques)
                 {
                     if (app.EleId.ToString().Equals(id))
                     {
@@ -30,9 +30,9 @@ namespace RevitExporter._03_Tool
                     foreach (applique ap in listap)
                     {
                         applique a = ap as applique;
-                        if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath)))
+                        if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TexturePath)))
                         {
-                            File.Copy(a.TeaturesPath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TeaturesPath));
+                            File.Copy(a.TexturePath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TexturePath));
                         }
                     }
                 }
@@ -500,17 +500,17 @@ namespace RevitExporter._03_Tool
                     sw.WriteLine("  0.900000; 0.900000; 0.900000;;");
                     sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                     sw.WriteLine("  TextureFilename Diffuse {");
-                    string lgStr = "";
+                    string textureName = "";
                     int index = usxData.m_materials.MaterialList[i].m_exportFileName.LastIndexOf('\\');
                     if (index != -1)
                     {
-                        lgStr = Path.GetFileName(usxData.m_materials.MaterialList[i].m_exportFileName);
+                        textureName = Path.GetFileName(usxData.m_materials.MaterialList[i].m_exportFileName);
                     }
                     else
                     {
-                        lgStr = usxData.m_materials.MaterialList[i].m_exportFileName;
+                        textureName = usxData.m_materials.MaterialList[i].m_exportFileName;
                     }
-                    sw.WriteLine("      \"{0}\";", lgStr);
+                    sw.WriteLine("      \"{0}\";", textureName);
                     sw.WriteLine("  }");
                     sw.WriteLine("}");
                 }
@@ -528,9 +528,9 @@ namespace RevitExporter._03_Tool
                         sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                         sw.WriteLine("  TextureFilename Diffuse {");
 
-                        string lgStr = "";
-                        lgStr = Path.GetFileName(a.TeaturesPath);
-                        sw.WriteLine("      \"" + lgStr + "\";");
+                        string textureName = "";
+                        textureName = Path.GetFileName(a.TexturePath);
+                        sw.WriteLine("      \"" + textureName + "\";");
                         sw.WriteLine("  }");
                         sw.WriteLine("}");
                     }
@@ -546,17 +546,17 @@ namespace RevitExporter._03_Tool
                 sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                 sw.WriteLine("  TextureFilename Diffuse {");
 
-                string lgStr = "";
+                string textureName = "";
                 int index = usxData.m_defaultMaterial.LastIndexOf('\\');
                 if (index != -1)
                 {
-                    lgStr = Path.GetFileName(usxData.m_defaultMaterial);
+                    textureName = Path.GetFileName(usxData.m_defaultMaterial);
                 }
                 else
                 {
-                    lgStr = usxData.m_defaultMaterial;
+                    textureName = usxData.m_defaultMaterial;
                 }
-                sw.WriteLine("      \"" + lgStr + "\";");
+                sw.WriteLine("      \"" + textureName + "\";");
                 sw.WriteLine("  }");
                 sw.WriteLine("}");
 
@@ -573,9 +573,9 @@ namespace RevitExporter._03_Tool
                         sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                         sw.WriteLine("  TextureFilename Diffuse {");
 
-                         lgStr = "";
-                        lgStr = Path.GetFileName(a.TeaturesPath);
-                        sw.WriteLine("      \"" + lgStr + "\";");
+                         textureName = "";
+                        textureName = Path.GetFileName(a.TexturePath);
+                        sw.WriteLine("      \"" + textureName + "\";");
                         sw.WriteLine("  }");
                         sw.WriteLine("}");
                     }

@@ -104,7 +104,7 @@ namespace RevitExporter._04_Data
 
         public Dictionary<string, Dictionary<string, string>> dicpublicValue = new Dictionary<string, Dictionary<string, string>>();
 
-        public Dictionary<string, Dictionary<string, string>> dicUserSElectProp = new Dictionary<string, Dictionary<string, string>>();
+        public Dictionary<string, Dictionary<string, string>> dicUserSelectProp = new Dictionary<string, Dictionary<string, string>>();
 
         public List<string> selectLst = new List<string>();
         public bool m_isColour = false;
@@ -121,7 +121,7 @@ namespace RevitExporter._04_Data
 
         public Dictionary<string, EXPORT_FILE_INFO> m_exportFileInfo = new Dictionary<string, EXPORT_FILE_INFO>();
 
-        public string modeexsoin = "";
+        public string m_namePrefix = "";
 
 
 

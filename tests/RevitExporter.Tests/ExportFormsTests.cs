@@ -225,7 +225,7 @@ namespace RevitExporter.Tests
                     f.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
                 };
                 Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "取消")));
-                Assert.Empty(data.dicUserSElectProp);
+                Assert.Empty(data.dicUserSelectProp);
                 Assert.Equal(1, Modal(() => Click("btnValueMap"), f => map(f, "确定")));
                 F<DataGridView>("dataGridViewSpacitalSet").Rows[0].Cells[2].Value = true;   // 建筑/给水/给水_1F 地下
                 F<DataGridView>("dataGridViewSpacitalSet").Rows[1].Cells[3].Value = true;   // 结构/排水/排水_2F 室内
@@ -244,8 +244,8 @@ namespace RevitExporter.Tests
             Assert.Equal(EXPORT_TYPE.TYPE_PROPERTY, data.m_exportType);
             Assert.Equal(new[] { "建筑", "给水", "给水_1F" }, data.m_propAssemblySet[0].m_desPropWords);
             Assert.Equal(new[] { 1, 2 }, data.m_propAssemblySet.Select(pa => pa.m_structureProp));
-            Assert.Equal("JZ", data.dicUserSElectProp["专业"].Single(kv => kv.Key == "建筑").Value);
-            Assert.Single(data.dicUserSElectProp);
+            Assert.Equal("JZ", data.dicUserSelectProp["专业"].Single(kv => kv.Key == "建筑").Value);
+            Assert.Single(data.dicUserSelectProp);
         }
     }
 }

@@ -104,7 +104,7 @@ namespace RevitExporter.Tests
                 p.m_desPropWords.Clear();
                 p.m_desPropWords.AddRange(p.m_surPropWords.Take(2));
             }
-            d.dicUserSElectProp["区域"] = new Dictionary<string, string> { { "一区", "东区" } };
+            d.dicUserSelectProp["区域"] = new Dictionary<string, string> { { "一区", "东区" } };
             m.Export();
 
             Assert.Equal(new[] { "DONGQU", "ERQU" }, Names(Directory.GetDirectories(m.Out)));
@@ -119,7 +119,7 @@ namespace RevitExporter.Tests
             XmlNode zone = prj.DocumentElement.ChildNodes.Cast<XmlNode>().Single(n => n.Attributes["name"].Value == "DONGQU");
             Func<string[]> floors = () => zone.ChildNodes.Cast<XmlNode>().Select(n => n.Attributes["name"].Value).ToArray();
             Assert.Equal(new[] { "1F", "2F", "3F", "4F" }, floors());
-            m.Command.getChildName(m.Out, "DONGQU", zone, prj.DocumentElement);
+            m.Command.RemoveEmptyLayers(m.Out, "DONGQU", zone, prj.DocumentElement);
             Assert.Equal(new[] { "1F", "2F" }, floors());
         }
     }

@@ -94,7 +94,7 @@ namespace RevitExporter.Tests
             ExportedGeometry box = new ExportedGeometry
             {
                 Points = Enumerable.Range(0, 8).Select(i => new XYZ(i & 1, i >> 1 & 1, i >> 2)).ToList(),
-                Indicies = { 0, 3, 1, 0, 2, 3, 5, 6, 4, 5, 7, 6, 0, 6, 2, 0, 4, 6, 3, 5, 1, 3, 7, 5, 0, 5, 4, 0, 1, 5, 3, 6, 7, 3, 2, 6 }
+                Indices = { 0, 3, 1, 0, 2, 3, 5, 6, 4, 5, 7, 6, 0, 6, 2, 0, 4, 6, 3, 5, 1, 3, 7, 5, 0, 5, 4, 0, 1, 5, 3, 6, 7, 3, 2, 6 }
             };
             box.CalculateNormals();
             for (int i = 0; i < 8; i++)
@@ -110,7 +110,7 @@ namespace RevitExporter.Tests
             ExportedGeometry geometry = new ExportedGeometry
             {
                 Points = { XYZ.Zero, new XYZ(0, 3, 0), new XYZ(0, 0, 4), new XYZ(2, 3, 4), new XYZ(0, 3, 4), new XYZ(2, 3, 0), new XYZ(2, 0, 0), new XYZ(2, 3, 0), XYZ.Zero },
-                Indicies = { 0, 1, 2, 3, 4, 5, 6, 7, 8 }
+                Indices = { 0, 1, 2, 3, 4, 5, 6, 7, 8 }
             };
             geometry.CalculateNormals();
             geometry.CalculateUVs(false, false, 0, 0);
@@ -121,7 +121,7 @@ namespace RevitExporter.Tests
         [Fact]
         public void CommentAndLengthRepeatTheTextureAlongTheLongestSide()
         {
-            ExportedGeometry geometry = new ExportedGeometry { Points = { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(0, 1, 0) }, Indicies = { 0, 1, 2 } };
+            ExportedGeometry geometry = new ExportedGeometry { Points = { XYZ.Zero, new XYZ(10, 0, 0), new XYZ(0, 1, 0) }, Indices = { 0, 1, 2 } };
             geometry.CalculateNormals();
             geometry.CalculateUVs(false, false, 3, 3000);   // 注释 3, 长 3000
             Assert.Equal("0,0 3,0 0,1", UvText(geometry));

@@ -41,12 +41,12 @@ namespace RevitExporter.Tests
             // the decal: host from 说明, picture from URL, its quad 0.1 ft off the wall
             applique decal = Assert.Single(CustomExporterContext.listap);
             Assert.Equal(new[] { m.D1.Id.IntegerValue, m.W1.Id.IntegerValue }, new[] { decal.OwnerId, decal.EleId });
-            Assert.Equal(m.Decal, decal.TeaturesPath);
+            Assert.Equal(m.Decal, decal.TexturePath);
             Assert.Equal(new[] { "1,0.1,1", "2,0.1,1", "2,0.1,2", "1,0.1,2" }, decal.linepoint.Select(p => $"{p.X:0.###},{p.Y:0.###},{p.Z:0.###}"));
 
             // 注释 of the type and 长 of the instance, for the texture's tiling
-            Assert.Equal(m.F1.Id + "=2", string.Join(";", CustomExporterContext.liststr.Select(p => p.Key + "=" + p.Value)));
-            Assert.Equal(m.F1.Id + "=3000", string.Join(";", CustomExporterContext.lstvalu.Select(p => p.Key + "=" + p.Value)));
+            Assert.Equal(m.F1.Id + "=2", string.Join(";", CustomExporterContext.commentValues.Select(p => p.Key + "=" + p.Value)));
+            Assert.Equal(m.F1.Id + "=3000", string.Join(";", CustomExporterContext.lengthValues.Select(p => p.Key + "=" + p.Value)));
         }
     }
 }

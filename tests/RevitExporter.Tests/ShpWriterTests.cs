@@ -33,7 +33,7 @@ namespace RevitExporter.Tests
         [Fact]
         public void OnePointAnElementWithACentre()
         {
-            CommonData common = new CommonData { modeexsoin = "A_", BigNumX = 1, BigNumY = 2 };
+            CommonData common = new CommonData { m_namePrefix = "A_", BigNumX = 1, BigNumY = 2 };
             common.m_invalidPropNameSet["结构材质名称"] = "材质";
             var centers = new Dictionary<string, STVector> { { "A_101", new STVector(10, 3, 20) }, { "A_102", new STVector(0, 0, 0) } };
             Feature[] features = WriteAndRead(common, centers, new[] { "Id", "NAME", "结构材质名称" },

@@ -81,8 +81,8 @@ namespace RevitExporter.Tests
         {
             CommonData.m_elementSet.Clear();
             CustomExporterContext.listap.Clear();
-            CustomExporterContext.liststr.Clear();
-            CustomExporterContext.lstvalu.Clear();
+            CustomExporterContext.commentValues.Clear();
+            CustomExporterContext.lengthValues.Clear();
             PropertyLevel.LevelName.Clear();
         }
 

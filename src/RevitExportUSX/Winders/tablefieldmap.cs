@@ -6,7 +6,7 @@ using RevitExporter._04_Data;
 namespace RevitExportUSX.Winders
 {
     /// <summary>
-    /// 值域映射：为各分级属性的值设置新的名称，确定后记录在 comdata.dicUserSElectProp 中
+    /// 值域映射：为各分级属性的值设置新的名称，确定后记录在 comdata.dicUserSelectProp 中
     /// </summary>
     public class tablefieldmap : Form
     {
@@ -73,11 +73,11 @@ namespace RevitExportUSX.Winders
                     continue;
                 }
                 string name = row.Cells[0].Value.ToString();
-                if (!comdata.dicUserSElectProp.ContainsKey(name))
+                if (!comdata.dicUserSelectProp.ContainsKey(name))
                 {
-                    comdata.dicUserSElectProp.Add(name, new Dictionary<string, string>());
+                    comdata.dicUserSelectProp.Add(name, new Dictionary<string, string>());
                 }
-                comdata.dicUserSElectProp[name][row.Cells[1].Value.ToString()] = newName;
+                comdata.dicUserSelectProp[name][row.Cells[1].Value.ToString()] = newName;
             }
             DialogResult = DialogResult.OK;
         }
