@@ -121,7 +121,6 @@ namespace RevitExportUSX
                 }
                 for (int i = 0; i < TextureAndColordataGridView.RowCount; i++)
                 {
-                    string test = TextureAndColordataGridView.Rows[i].Cells[0].Value.ToString();
                     if (dic.Keys.Contains(TextureAndColordataGridView.Rows[i].Cells[0].Value.ToString()))
                     {
                         Hashtable tablevalue = dic[TextureAndColordataGridView.Rows[i].Cells[0].Value.ToString()];
@@ -262,7 +261,6 @@ namespace RevitExportUSX
                 comdata.m_exportPath = txtOutPutPath.Text;
 
                 //判断导出格式
-                Dictionary<int, string> m_layerdefinition = new Dictionary<int, string>();
                 if (comboBoxExportType.SelectedIndex == 0)
                 {
                     comdata.m_exportType = EXPORT_TYPE.TYPE_PROPERTY;
@@ -275,20 +273,20 @@ namespace RevitExportUSX
                     //遍历原始属性名称
                     for (int i = 0; i < m_levelDefinition.Count; i++)
                     {
-                        string[] test = m_levelDefinition[i].Split('_');
+                        string[] levelNames = m_levelDefinition[i].Split('_');
                         //存储层次名称的集合
                         List<int> layerCode = new List<int>();
                         //遍历当前定义 例如：建筑_系统_属性_产业
                         for (int x = 0; x < PropertyLevel.LevelName.Count; x++)
                         {
-                            for (int j = 0; j < test.Length; j++)
+                            for (int j = 0; j < levelNames.Length; j++)
                             {
-                                if (PropertyLevel.LevelName[x].Equals(test[j]))
+                                if (PropertyLevel.LevelName[x].Equals(levelNames[j]))
                                     layerCode.Add(x);
                             }
                         }
 
-                        Dictionary<string, string> m_dic = m_propertymap[i];
+                        Dictionary<string, string> propertyDic = m_propertymap[i];
                         //遍历字典表
                         foreach (PropAssembly pa in comdata.m_propAssemblySet)
                         {
@@ -296,12 +294,12 @@ namespace RevitExportUSX
                             if (layerCode.Count == 1)
                             {
                                 //如果当前pa中的属性有对应的就添加  层次数小于从原始隐射属性列表中拿到的层次码才添加
-                                if (pa.m_surPropWords.Count > layerCode[0] && m_dic.Keys.Contains(pa.m_surPropWords[layerCode[0]]))
+                                if (pa.m_surPropWords.Count > layerCode[0] && propertyDic.Keys.Contains(pa.m_surPropWords[layerCode[0]]))
                                 {
                                     //如果属性映射表有对应的 就取出来
-                                    if (m_dic[pa.m_surPropWords[layerCode[0]]] != null && m_dic[pa.m_surPropWords[layerCode[0]]] != "")
+                                    if (propertyDic[pa.m_surPropWords[layerCode[0]]] != null && propertyDic[pa.m_surPropWords[layerCode[0]]] != "")
                                     {
-                                        pa.m_desPropWords.Add(m_dic[pa.m_surPropWords[layerCode[0]]]);
+                                        pa.m_desPropWords.Add(propertyDic[pa.m_surPropWords[layerCode[0]]]);
                                     }
                                     //没有就不取了Pa保留原生的
                                     else
@@ -324,11 +322,11 @@ namespace RevitExportUSX
                                 }
                                 if (key.Length > 1) key = key.Substring(0, key.Length - 1);
                                 //判断out赋值
-                                if (m_dic.Keys.Contains(key) && key != "")
+                                if (propertyDic.Keys.Contains(key) && key != "")
                                 {
-                                    if (m_dic[key] != null && m_dic[key] != "")
+                                    if (propertyDic[key] != null && propertyDic[key] != "")
                                     {
-                                        pa.m_desPropWords.Add(m_dic[key]);
+                                        pa.m_desPropWords.Add(propertyDic[key]);
                                     }
                                     else
                                     {
@@ -342,17 +340,17 @@ namespace RevitExportUSX
                     }
 
                     //添加特殊的层次
-                    foreach (string key in dicspactialset.Keys)
+                    foreach (string key in dicSpatialSet.Keys)
                     {
 
                         foreach (PropAssembly pa in comdata.m_propAssemblySet)
                         {
                             foreach (string name in pa.m_desPropWords)
                             {
-                                string[] test = key.Split('/');
-                                if (name.Equals(test[test.Length - 1]))
+                                string[] layers = key.Split('/');
+                                if (name.Equals(layers[layers.Length - 1]))
                                 {
-                                    pa.m_structureProp = dicspactialset[key];
+                                    pa.m_structureProp = dicSpatialSet[key];
                                     break;
                                 }
                             }
@@ -361,7 +359,7 @@ namespace RevitExportUSX
 
                     CreateConfig(outPutDir.Name, outPutDir.FullName);
                     WriteConfig(outPutDir.FullName);
-                    WriteUpadateShpName(outPutDir.FullName);//保存属性重命名规则文件
+                    WriteUpdateShpName(outPutDir.FullName);//保存属性重命名规则文件
 
                 }
                 else
@@ -423,7 +421,7 @@ namespace RevitExportUSX
 
                     //创建对应的配置文件
                     WriteConfig(outPutDir.FullName);//自定义属性表 AF文件保存
-                    WriteUpadateShpName(outPutDir.FullName);//保存属性重命名规则文件
+                    WriteUpdateShpName(outPutDir.FullName);//保存属性重命名规则文件
                     saveTextureXml(outPutDir.FullName + "//" + revit_filename + ".texture");//保存纹理配置文件
 
                     //设置角度
@@ -525,23 +523,23 @@ namespace RevitExportUSX
             {
                 if (item.m_isPropertyExport)
                 {
-                    XmlElement CatagoryName = xmldom.CreateElement("Category");
-                    CatagoryName.SetAttribute("Name", item.m_name);
+                    XmlElement categoryElement = xmldom.CreateElement("Category");
+                    categoryElement.SetAttribute("Name", item.m_name);
 
                     foreach (var paraminfo in item.m_paramNameLst)
                     {
-                        XmlElement proPertyName = xmldom.CreateElement("Property");
-                        proPertyName.InnerText = paraminfo.m_name;
-                        CatagoryName.AppendChild(proPertyName);
+                        XmlElement propertyElement = xmldom.CreateElement("Property");
+                        propertyElement.InnerText = paraminfo.m_name;
+                        categoryElement.AppendChild(propertyElement);
                     }
-                    xmlroot.AppendChild(CatagoryName);
+                    xmlroot.AppendChild(categoryElement);
                 }
             }
 
             xmldom.Save(xmlfilename + "//" + revit_filename + ".af");
         }
 
-        private void WriteUpadateShpName(string xmlfilename)
+        private void WriteUpdateShpName(string xmlfilename)
         {
             //创建xml
             XmlDocument xmldom = new XmlDocument();
@@ -627,17 +625,17 @@ namespace RevitExportUSX
             {
                 if (control.Text == "")
                 {
-                    txtqwbeforevalue = "";
+                    lastValidText = "";
                 }
                 else
                 {
-                    control.Text = txtqwbeforevalue;
+                    control.Text = lastValidText;
                 }
                 control.SelectionStart = control.Text.Length;
             }
             else
             {
-                txtqwbeforevalue = control.Text;
+                lastValidText = control.Text;
             }
 
         }
@@ -836,7 +834,6 @@ namespace RevitExportUSX
         {
             if (e.ColumnIndex == 1 && e.RowIndex != -1)//USX导出
             {
-                DataGridViewCheckBoxCell chkCell = (DataGridViewCheckBoxCell)dataGridViewCategory.Rows[e.RowIndex].Cells[1];
                 object cbvalue = dataGridViewCategory.Rows[e.RowIndex].Cells[1].EditedFormattedValue;
                 if ((bool)cbvalue == false)
                 {

@@ -216,20 +216,20 @@ namespace RevitExportUSX
                 List<string> listlabel = new List<string>();
                 foreach (PropAssembly propassembly in comdata.m_propAssemblySet)
                 {
-                    string propertysa = "";
+                    string layerPath = "";
                     for (var i=0;i<propassembly.m_desPropWords.Count;i++)
                     {
-                        propertysa+= propassembly.m_desPropWords[i]+"/";
+                        layerPath+= propassembly.m_desPropWords[i]+"/";
                     }
-                    if (propertysa.Length > 1)
+                    if (layerPath.Length > 1)
                     {
-                        propertysa = propertysa.Substring(0, propertysa.Length - 1);
+                        layerPath = layerPath.Substring(0, layerPath.Length - 1);
                     }
-                    if (!listlabel.Contains(propertysa)&&!string.IsNullOrEmpty(propertysa))
+                    if (!listlabel.Contains(layerPath)&&!string.IsNullOrEmpty(layerPath))
                     {
                       var index=dataGridViewSpacitalSet.Rows.Add();
-                      listlabel.Add(propertysa);
-                      dataGridViewSpacitalSet.Rows[index].Cells[0].Value = propertysa;
+                      listlabel.Add(layerPath);
+                      dataGridViewSpacitalSet.Rows[index].Cells[0].Value = layerPath;
                       dataGridViewSpacitalSet.Rows[index].Cells[1].Value = true;
                       dataGridViewSpacitalSet.Rows[index].Cells[2].Value = false;
                       dataGridViewSpacitalSet.Rows[index].Cells[3].Value = false;
@@ -385,15 +385,15 @@ namespace RevitExportUSX
                     this.DialogResult = DialogResult.Cancel;
                     return;
                 }
-                DirectoryInfo _plOutDir = new DirectoryInfo(txtOutPutPath.Text);
-                if (!_plOutDir.Exists)
+                DirectoryInfo outPutDir = new DirectoryInfo(txtOutPutPath.Text);
+                if (!outPutDir.Exists)
                 {
                     MessageBox.Show("导出文件夹格式不正确或不存在，请重新选择", "导出提示");
                     this.DialogResult = DialogResult.Cancel;
                     return;
                 }
                 //检查导出文件夹
-                if ((_plOutDir.GetFiles().Count() > 2) || (_plOutDir.GetDirectories().Count() != 0))
+                if ((outPutDir.GetFiles().Count() > 2) || (outPutDir.GetDirectories().Count() != 0))
                 {
                     if (DialogResult.Cancel == MessageBox.Show("导出文件夹下已存在数据，是否继续导出？", "导出提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question))
                     {
@@ -408,7 +408,6 @@ namespace RevitExportUSX
                 comdata.m_exportPath = txtOutPutPath.Text; //输出文件夹
 
 
-                Dictionary<int, string> dic = new Dictionary<int, string>();
                 if (comboBoxExportType.SelectedIndex == 1)
                 {
                     //读取分级，读取属性公名
@@ -504,16 +503,16 @@ namespace RevitExportUSX
                     }
 
                     //修改属性赋值问题
-                    foreach (var key in dicspactialset.Keys)
+                    foreach (var key in dicSpatialSet.Keys)
                     {
                         foreach (PropAssembly propassembly in comdata.m_propAssemblySet)
                         {
                             foreach (string st in propassembly.m_desPropWords)
                             {
-                                var sas = key.Split('/');
-                                if (st.Equals(sas[sas.Length - 1]))
+                                var layers = key.Split('/');
+                                if (st.Equals(layers[layers.Length - 1]))
                                 {
-                                    propassembly.m_structureProp = dicspactialset[key];
+                                    propassembly.m_structureProp = dicSpatialSet[key];
                                     break;
                                 }
                             }
@@ -522,9 +521,9 @@ namespace RevitExportUSX
                     }
 
                     //创建配置文件，并写入信息
-                    CreateConfig(_plOutDir.Name, _plOutDir.FullName); //2019-10-31 //可通过附加属性过滤过件
-                    WriteConfig(_plOutDir.FullName);
-                    WriteUpadateShpName(_plOutDir.FullName); //生成上下缀条idx
+                    CreateConfig(outPutDir.Name, outPutDir.FullName); //2019-10-31 //可通过附加属性过滤过件
+                    WriteConfig(outPutDir.FullName);
+                    WriteUpdateShpName(outPutDir.FullName); //生成上下缀条idx
                 }
                 else
                 {
@@ -573,11 +572,11 @@ namespace RevitExportUSX
                     sw.Close();
                     fs.Close();
                     //创建配置文件，并写入信息
-                    WriteConfig(_plOutDir.FullName);
-                    WriteUpadateShpName(_plOutDir.FullName);
+                    WriteConfig(outPutDir.FullName);
+                    WriteUpdateShpName(outPutDir.FullName);
 
 
-                    saveTextureXml(_plOutDir.FullName + "//" + revit_filename + ".texture");
+                    saveTextureXml(outPutDir.FullName + "//" + revit_filename + ".texture");
 
                     //判断是否为自定义绕基点旋转
                     if (ckcustomer.Checked == true)
@@ -683,18 +682,17 @@ namespace RevitExportUSX
                 }
             }
 
-            CellContentClick1(e);
+            SpatialSetCellContentClick(e);
 
         }
 
         //2019.12.27 方法
-        private void CellContentClick1(DataGridViewCellEventArgs e)
+        private void SpatialSetCellContentClick(DataGridViewCellEventArgs e)
         {
             if (e.ColumnIndex == 1 && e.RowIndex != -1)
             {
-                DataGridViewCheckBoxCell checkboxNib = (DataGridViewCheckBoxCell)dataGridViewSpacitalSet.Rows[e.RowIndex].Cells[1];
-                object sa = dataGridViewSpacitalSet.Rows[e.RowIndex].Cells[1].EditedFormattedValue;
-                if (!(bool)sa)
+                object cellValue = dataGridViewSpacitalSet.Rows[e.RowIndex].Cells[1].EditedFormattedValue;
+                if (!(bool)cellValue)
                 {
                     dataGridViewSpacitalSet.Rows[e.RowIndex].Cells[2].Value = false;
                     dataGridViewSpacitalSet.Rows[e.RowIndex].Cells[2].ReadOnly = true;
@@ -761,8 +759,8 @@ namespace RevitExportUSX
             bool ischeckall = true;
             for (int i = 0; i < dataGridViewSpacitalSet.Rows.Count; i++)
             {
-                object sa = dataGridViewSpacitalSet.Rows[i].Cells[1].EditedFormattedValue;
-                if (!(bool)sa)
+                object cellValue = dataGridViewSpacitalSet.Rows[i].Cells[1].EditedFormattedValue;
+                if (!(bool)cellValue)
                 {
                     return false;
                 }
@@ -776,8 +774,8 @@ namespace RevitExportUSX
             bool ischeckall = true;
             for (int i = 0; i < dataGridViewSpacitalSet.Rows.Count; i++)
             {
-                object sa = dataGridViewSpacitalSet.Rows[i].Cells[2].EditedFormattedValue;
-                if (!(bool)sa)
+                object cellValue = dataGridViewSpacitalSet.Rows[i].Cells[2].EditedFormattedValue;
+                if (!(bool)cellValue)
                 {
                     return false;
                 }
@@ -792,8 +790,8 @@ namespace RevitExportUSX
             bool ischeckall = true;
             for (int i = 0; i < dataGridViewSpacitalSet.Rows.Count; i++)
             {
-                object sa = dataGridViewSpacitalSet.Rows[i].Cells[3].EditedFormattedValue;
-                if (!(bool)sa)
+                object cellValue = dataGridViewSpacitalSet.Rows[i].Cells[3].EditedFormattedValue;
+                if (!(bool)cellValue)
                 {
                     return false;
                 }
@@ -804,7 +802,7 @@ namespace RevitExportUSX
         //2019.12.27
         private void dataGridViewSpacitalSet_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            CellContentClick1(e);
+            SpatialSetCellContentClick(e);
         }
 
         /// <summary>

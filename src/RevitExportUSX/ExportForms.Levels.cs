@@ -15,28 +15,28 @@ namespace RevitExportUSX
         {
             header.Title = "导出命名设置";
             header.Description = "请为导出的文件选择命名方式";
-            dicspactialset.Clear();
-            int RowCount = 0;
+            dicSpatialSet.Clear();
+            int exportCount = 0;
             for (int m = 0; m < dataGridViewSpacitalSet.RowCount; m++)
             {
                 if ((bool)dataGridViewSpacitalSet.Rows[m].Cells[1].EditedFormattedValue)
                 {
-                    RowCount++;
+                    exportCount++;
                 }
                 if (dataGridViewSpacitalSet.Rows[m].Cells[2].Value.ToString().ToLower().Trim().Equals("true"))
                 {
                     if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().ToLower().Trim().Equals("true"))
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 0);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 0);
                         }
                     }
                     else
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 1);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 1);
                         }
                     }
                 }
@@ -44,21 +44,21 @@ namespace RevitExportUSX
                 {
                     if (dataGridViewSpacitalSet.Rows[m].Cells[3].Value.ToString().ToLower().Trim().Equals("true"))
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 2);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 2);
                         }
                     }
                     else
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 3);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[m].Cells[0].Value.ToString(), 3);
                         }
                     }
                 }
             }
-            if (RowCount == 0)
+            if (exportCount == 0)
             {
                 System.Windows.Forms.MessageBox.Show("导出的模型不能为空！");
                 e.Page = this.PageCategory;
@@ -114,35 +114,35 @@ namespace RevitExportUSX
         /// </summary>
         public void PageCategoryISCanNext()
         {
-            bool befalse = false;
+            bool canNext = false;
             if (dataGridViewSpacitalSet.Rows.Count > 0)
             {
                 if (comboBoxLevel2.SelectedItem!=null&&comboBoxLevel1.SelectedItem==null)
                 {
-                    befalse = false;
+                    canNext = false;
                 }
                 else if (comboBoxLevel3.SelectedItem != null && (comboBoxLevel1.SelectedItem == null || comboBoxLevel2.SelectedItem == null))
                 {
-                    befalse = false;
+                    canNext = false;
                 }
                 else if (comboBoxLevel4.SelectedItem != null && (!(comboBoxLevel1.SelectedItem != null && comboBoxLevel2.SelectedItem != null) || comboBoxLevel3.SelectedItem == null))
                 {
-                    befalse = false;
+                    canNext = false;
                 }
                 else if(comboBoxLevel5.SelectedItem != null && (!(comboBoxLevel1.SelectedItem != null && comboBoxLevel2.SelectedItem != null&& comboBoxLevel3.SelectedItem != null) || comboBoxLevel4.SelectedItem == null))
                 {
-                    befalse = false;
+                    canNext = false;
                 }
                 else
                 {
-                    befalse = true;
+                    canNext = true;
                 }
             }
             else
             {
-                befalse = false;
+                canNext = false;
             }
-            MyWizard.NextEnabled= befalse;
+            MyWizard.NextEnabled= canNext;
         }
 
         private void checkBoxLevel2_CheckedChanged(object sender, EventArgs e)
@@ -320,12 +320,12 @@ namespace RevitExportUSX
         {
           
 
-            if (!BisPrograme)
+            if (!isProgrammaticChange)
             {
                 System.Windows.Forms.ComboBox obj = sender as System.Windows.Forms.ComboBox;
                 int level = obj.TabIndex - 47;
-                int aa = Convert.ToInt32(obj.Text);
-                if (aa == 1)
+                int relevance = Convert.ToInt32(obj.Text);
+                if (relevance == 1)
                 {
                     string Level1 = string.Empty, Level2 = string.Empty;
                     int ibaseIndex = obj.TabIndex - 18;
@@ -345,7 +345,7 @@ namespace RevitExportUSX
                     if (Level1 == "" || Level2 == "")
                     {
                         System.Windows.Forms.MessageBox.Show("请先选择分级字段再选关联级别");
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         obj.SelectedIndex = -1;
                         return;
                     }
@@ -373,7 +373,7 @@ namespace RevitExportUSX
                         }
                     }
                 }
-                else if (aa == 2)
+                else if (relevance == 2)
                 {
                     string Level1 = string.Empty, Level2 = string.Empty, Level3 = string.Empty;
                     int ibaseIndex = obj.TabIndex - 19;
@@ -398,7 +398,7 @@ namespace RevitExportUSX
                     if (Level1 == "" || Level2 == "" || Level3 == "")
                     {
                         System.Windows.Forms.MessageBox.Show("请先选择分级字段再选关联级别");
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         obj.SelectedIndex = -1;
                         return;
                     }
@@ -430,7 +430,7 @@ namespace RevitExportUSX
                         }
                     }
                 }
-                else if (aa == 3)
+                else if (relevance == 3)
                 {
                     string Level1 = string.Empty, Level2 = string.Empty, Level3 = string.Empty, Level4 = string.Empty;
                     int ibaseIndex = obj.TabIndex - 20;
@@ -460,7 +460,7 @@ namespace RevitExportUSX
                     if (Level1 == "" || Level2 == "" || Level3 == "" || Level4 == "")
                     {
                         System.Windows.Forms.MessageBox.Show("请先选择分级字段再选关联级别");
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         obj.SelectedIndex = -1;
                         return;
                     }
@@ -496,7 +496,7 @@ namespace RevitExportUSX
                         }
                     }
                 }
-                else if (aa == 4)
+                else if (relevance == 4)
                 {
                     string Level1 = string.Empty, Level2 = string.Empty, Level3 = string.Empty, Level4 = string.Empty, Level5 = string.Empty;
                     int ibaseIndex = obj.TabIndex - 21;
@@ -531,7 +531,7 @@ namespace RevitExportUSX
                     if (Level1 == "" || Level2 == "" || Level3 == "" || Level4 == "" || Level5 == "")
                     {
                         System.Windows.Forms.MessageBox.Show("请先选择分级字段再选关联级别");
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         obj.SelectedIndex = -1;
                         return;
                     }
@@ -571,7 +571,7 @@ namespace RevitExportUSX
                         }
                     }
                 }
-                else if (aa == 0)
+                else if (relevance == 0)
                 {
                     string Level1 = string.Empty;
                     int ibaseIndex = obj.TabIndex - 17;
@@ -586,7 +586,7 @@ namespace RevitExportUSX
                     if (Level1 == "")
                     {
                         System.Windows.Forms.MessageBox.Show("请先选择分级字段再选关联级别");
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         obj.SelectedIndex = -1;
                         return;
                     }
@@ -613,7 +613,7 @@ namespace RevitExportUSX
             }
             else
             {
-                BisPrograme = false;
+                isProgrammaticChange = false;
             }
 
         }

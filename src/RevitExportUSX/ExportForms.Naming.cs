@@ -84,20 +84,20 @@ namespace RevitExportUSX
                     if (item .TabIndex== i + 30  )
                     {
                         ComboBox cmb = item as ComboBox;
-                        BisPrograme = true;
+                        isProgrammaticChange = true;
                         cmb.SelectedItem = text_split[text_split.Length - 1];
                     }
                     if (i != 0 && item.TabIndex == i + 47)
                     {
-                        ComboBox cmgheight = item as ComboBox;
-                        BisPrograme = true;
-                        cmgheight.SelectedItem = (text_split.Length - 1).ToString();
+                        ComboBox relevanceCombo = item as ComboBox;
+                        isProgrammaticChange = true;
+                        relevanceCombo.SelectedItem = (text_split.Length - 1).ToString();
                     }
                     if (i != 0 && item.TabIndex == i + 38)
                     {
                         
-                        CheckBox cmgheight = item as CheckBox;
-                        cmgheight.Checked = true;
+                        CheckBox levelCheck = item as CheckBox;
+                        levelCheck.Checked = true;
                     }
                 }
             }
@@ -252,7 +252,7 @@ namespace RevitExportUSX
         {
             header.Title = "导出命名设置";
             header.Description = "请为导出的文件选择命名方式";
-            dicspactialset.Clear();
+            dicSpatialSet.Clear();
 
             for (int i = 0; i < dataGridViewSpacitalSet.RowCount; i++)
             {
@@ -260,16 +260,16 @@ namespace RevitExportUSX
                 {
                     if (dataGridViewSpacitalSet.Rows[i].Cells[2].Value.ToString().Trim().Equals("是"))
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 0);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 0);
                         }
                     }
                     else
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 1);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 1);
                         }
                     }
                 }
@@ -277,16 +277,16 @@ namespace RevitExportUSX
                 {
                     if (dataGridViewSpacitalSet.Rows[i].Cells[2].Value.ToString().Trim().Equals("是"))
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 2);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 2);
                         }
                     }
                     else
                     {
-                        if (!dicspactialset.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
+                        if (!dicSpatialSet.Keys.Contains(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString()))
                         {
-                            dicspactialset.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 3);
+                            dicSpatialSet.Add(dataGridViewSpacitalSet.Rows[i].Cells[0].Value.ToString(), 3);
                         }
                     }
                 }
@@ -433,14 +433,14 @@ namespace RevitExportUSX
             xmlProject.SetAttribute("PrjName", filename);
             xmlDoc.AppendChild(xmlProject);
 
-            XmlNode lgirdnode = xmlDoc.CreateElement("LevelGrid");
+            XmlNode levelGridNode = xmlDoc.CreateElement("LevelGrid");
             foreach (var item in m_levelDefinition)
             {
                 XmlElement node = xmlDoc.CreateElement("Level");
                 node.InnerText = item;
-                lgirdnode.AppendChild(node);
+                levelGridNode.AppendChild(node);
             }
-            xmlProject.AppendChild(lgirdnode);
+            xmlProject.AppendChild(levelGridNode);
 
             XmlNode mapnode = xmlDoc.CreateElement("FieldMaps");
             foreach (var item in m_propertymap)
@@ -472,16 +472,16 @@ namespace RevitExportUSX
             m_propertymap.Clear();
             m_levelDefinition.Clear();
             revit_filename = string.Empty;
-            BisPrograme = false;
+            isProgrammaticChange = false;
             BisFamily = true;
-            btnFamilyFisttime = true;
+            btnFamilyFirsttime = true;
             Filename = string.Empty;
             btnColorFirsttime = true;
             m_bIsListPathNew = false;
             texturepath = "";
             propertypath = "";
             docTexture = null;
-            dicspactialset.Clear();
+            dicSpatialSet.Clear();
 
         }
         private void radioButton_Family_CheckedChanged(object sender, EventArgs e)
@@ -519,21 +519,21 @@ namespace RevitExportUSX
             }
             else
             {
-                bool isAllSiblingNodeUnChecked = false;
+                bool isAnySiblingNodeChecked = false;
                 //根据上面注释的第二种情况进行相应处理
                 foreach (TreeNode tn in currNode.Parent.Nodes)
                 {
                     if (tn.Checked)
                     {
-                        isAllSiblingNodeUnChecked = true;
+                        isAnySiblingNodeChecked = true;
                         break;
                     }
                 }
 
-                currNode.Parent.Checked = isAllSiblingNodeUnChecked;
+                currNode.Parent.Checked = isAnySiblingNodeChecked;
 
                 //递归设置父结点状态
-                SetParentNodeCheckedState(currNode.Parent, isAllSiblingNodeUnChecked);
+                SetParentNodeCheckedState(currNode.Parent, isAnySiblingNodeChecked);
             }
         }
 
@@ -546,15 +546,15 @@ namespace RevitExportUSX
             }
             else
             {
-                DirectoryInfo childout = new DirectoryInfo(txtOutPutPath.Text);
-                if (!childout.Exists)
+                DirectoryInfo outPutDir = new DirectoryInfo(txtOutPutPath.Text);
+                if (!outPutDir.Exists)
                 {
                     MessageBox.Show("导出文件夹格式不正确或不存在，请重新选择", "导出提示");
                     MyWizard.NextEnabled = false;
                 }
                 else
                 {
-                    if (childout.GetFiles().Length > 2 || childout.GetDirectories().Length != 0)
+                    if (outPutDir.GetFiles().Length > 2 || outPutDir.GetDirectories().Length != 0)
                     {
                         MessageBox.Show("导出文件夹下已存在数据，请重新选择？");
                         MyWizard.NextEnabled = false;

@@ -121,7 +121,7 @@ namespace RevitExportUSX
 
         public string revit_filename = string.Empty;
 
-        private bool BisPrograme = false;                       //忽略选中所有构件
+        private bool isProgrammaticChange = false;                       //忽略选中所有构件
         private bool BisFamily = true;                          //是否选中最先的那个选项        
 
         private bool m_bIsListPathNew = false;
@@ -130,7 +130,7 @@ namespace RevitExportUSX
         public XmlDocument docTexture = null;
 
         public List<string> lstname = new List<string>();
-        private string txtqwbeforevalue = "";
+        private string lastValidText = "";
         public bool customerrb = false;
         public bool classicrd = true;
 
@@ -138,11 +138,11 @@ namespace RevitExportUSX
         private List<string> m_levelDefinition = new List<string>();                //分级定义
         private List<string> ListExportCategory = new List<string>();               //导出模型的大类
         private List<string> ListPropertyCategory = new List<string>();             //导出属性的大类
-        private Dictionary<string, int> dicspactialset = new Dictionary<string, int>(); //图层特性（地下、室内）
+        private Dictionary<string, int> dicSpatialSet = new Dictionary<string, int>(); //图层特性（地下、室内）
         private string Filename = string.Empty;                                     //bimprj文件路径
         private string texturepath = "";                                            //纹理配置文件路径
         private string propertypath = "";                                           //属性配置文件路径
-        private bool btnFamilyFisttime = true;
+        private bool btnFamilyFirsttime = true;
         private bool btnPageFamilyFirst = true;
         private bool btnColorFirsttime = true;
         private bool propertyset = true;
@@ -160,14 +160,14 @@ namespace RevitExportUSX
 
         private void MyWizard_Load(object sender, EventArgs e)
         {
-            btnFamilyFisttime = true;
+            btnFamilyFirsttime = true;
             btnPageFamilyFirst = true;
             btnColorFirsttime = true;
             m_bIsListPathNew = false;
             propertyset = true;
             SpecialitySet = true;
             BisFamily = true;
-            BisPrograme = false;
+            isProgrammaticChange = false;
             treeView1.CheckBoxes = false;
             IsColorAndTexture = true;
 
@@ -223,7 +223,7 @@ namespace RevitExportUSX
         /// <param name="e"></param>
         private void PageFamily_CloseFromNext(object sender, VEWizardUI.Wizard.PageEventArgs e)
         {
-            dicspactialset.Clear();
+            dicSpatialSet.Clear();
             header.Title = "属性筛选设置";
             header.Description = "请选择需要的属性";
             int b = 0;
@@ -248,24 +248,24 @@ namespace RevitExportUSX
                     {
                         if (!((bool)dataGridViewCategory.Rows[i].Cells[3].EditedFormattedValue))
                         {
-                            if (!dicspactialset.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
+                            if (!dicSpatialSet.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
                             {
-                                dicspactialset.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 1);
+                                dicSpatialSet.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 1);
                             }
                             else
                             {
-                                dicspactialset[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 1;
+                                dicSpatialSet[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 1;
                             }
                         }
                         else
                         {
-                            if (!dicspactialset.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
+                            if (!dicSpatialSet.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
                             {
-                                dicspactialset.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 0);
+                                dicSpatialSet.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 0);
                             }
                             else
                             {
-                                dicspactialset[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 0;
+                                dicSpatialSet[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 0;
                             }
                         }
                     }
@@ -273,24 +273,24 @@ namespace RevitExportUSX
                     {
                         if (!((bool)dataGridViewCategory.Rows[i].Cells[3].EditedFormattedValue))
                         {
-                            if (!dicspactialset.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
+                            if (!dicSpatialSet.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
                             {
-                                dicspactialset.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 3);
+                                dicSpatialSet.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 3);
                             }
                             else
                             {
-                                dicspactialset[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 3;
+                                dicSpatialSet[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 3;
                             }
                         }
                         else
                         {
-                            if (!dicspactialset.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
+                            if (!dicSpatialSet.ContainsKey(dataGridViewCategory.Rows[i].Cells[0].Value.ToString()))
                             {
-                                dicspactialset.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 2);
+                                dicSpatialSet.Add(dataGridViewCategory.Rows[i].Cells[0].Value.ToString(), 2);
                             }
                             else
                             {
-                                dicspactialset[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 2;
+                                dicSpatialSet[dataGridViewCategory.Rows[i].Cells[0].Value.ToString()] = 2;
                             }
                         }
                     }
@@ -321,9 +321,9 @@ namespace RevitExportUSX
         /// <param name="e"></param>
         private void PageFamily_ShowFromNext(object sender, EventArgs e)
         {
-            if (btnFamilyFisttime)
+            if (btnFamilyFirsttime)
             {
-                btnFamilyFisttime = false;
+                btnFamilyFirsttime = false;
                 var table = new System.Data.DataTable();
                 table.Columns.Add("ColLayerName", typeof(string));
 
