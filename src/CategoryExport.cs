@@ -84,7 +84,6 @@ namespace RevitExporter
                     foreach (Parameter pType in m_doc.GetElement(element.GetTypeId()).Parameters)
                     {
                         BuiltInParameterGroup builtPType = pType.Definition.ParameterGroup;
-                        ParameterType paratypeType = pType.Definition.ParameterType;
                         string defTypeName = pType.Definition.Name;
 
                         if (defTypeName.Equals("贴花属性"))
@@ -211,7 +210,6 @@ namespace RevitExporter
                     foreach (Parameter pType in m_doc.GetElement(element.GetTypeId()).Parameters)
                     {
                         BuiltInParameterGroup builtPType = pType.Definition.ParameterGroup;
-                        ParameterType paratypeType = pType.Definition.ParameterType;
                         string defTypeName = pType.Definition.Name;
 
                         if (defTypeName.Equals("注释"))
@@ -227,7 +225,6 @@ namespace RevitExporter
                                         foreach (Parameter pInstance in element.Parameters)
                                         {
                                             BuiltInParameterGroup builtIns = pInstance.Definition.ParameterGroup;
-                                            ParameterType paratypeIns = pInstance.Definition.ParameterType;
                                             string defInsName = pInstance.Definition.Name;
                                             if (defInsName.Equals("长"))
                                             {
@@ -357,8 +354,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                String s = e.Message;
-                MessageBox.Show(s);
+                MessageBox.Show(e.Message);
                 return RenderNodeAction.Skip;
             }
         }

@@ -160,7 +160,7 @@ namespace RevitExporter
             }
             catch(Exception e)
             {
-                MessageBox.Show("OnViewEnd:" +  e.Message.ToString());
+                MessageBox.Show("OnViewEnd:" +  e.Message);
             }
         }
 
@@ -207,8 +207,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                string error = e.Message;
-                MessageBox.Show(error);
+                MessageBox.Show(e.Message);
                 return RenderNodeAction.Skip;
             }
             
@@ -246,7 +245,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                MessageBox.Show("OnElementEnd:" + e.Message.ToString());
+                MessageBox.Show("OnElementEnd:" + e.Message);
             }
             finally
             {
@@ -373,7 +372,7 @@ namespace RevitExporter
             }
             catch(Exception e)
             {
-                MessageBox.Show(e.Message.ToString() + "[提示一下材质ID为：" + m_curElement.Id.IntegerValue.ToString()+ "]");
+                MessageBox.Show(e.Message + "[提示一下材质ID为：" + m_curElement.Id.IntegerValue.ToString()+ "]");
             }
         }      
 
@@ -399,7 +398,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                MessageBox.Show("OnPolymesh" + e.Message.ToString());
+                MessageBox.Show("OnPolymesh" + e.Message);
             }
         }
         /// <summary>  
@@ -433,7 +432,7 @@ namespace RevitExporter
                 if (!point.IsShared)//项目基点
                 {
                     //项目属性--》基点参数--》北仮、东仮、海拔
-                    foreach (Parameter parameter in ((Element)point).Parameters)
+                    foreach (Parameter parameter in point.Parameters)
                     {
                         string paraName = parameter.Definition.Name;
                         double paraValue = parameter.AsDouble();
@@ -599,7 +598,6 @@ namespace RevitExporter
                 }
                 var shpMtlPath = m_commonData.m_exportFilePath[elementId];
                 string desFilePath = Path.Combine(shpMtlPath, exportFileName);           
-                double angle = m_curMatAssetInfo.angle;              
 
                 if (!System.IO.File.Exists(desFilePath))
                 {
@@ -608,7 +606,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
                 return String.Empty;
             }
 
@@ -838,15 +836,12 @@ namespace RevitExporter
             {
                 //采集的构件几何体顶点数据
                 int nTris = node.NumberOfFacets;
-                int nPts = node.NumberOfPoints;
-                int nUVs = node.NumberOfUVs;
 
                 //或得顶点数组---这些点没有做投影处理，属于3D的点
                 IList<XYZ> points = m_trans.ApplyTransform(node.GetPoints());
                 STVector v1, v2, v3;//基于网格三角形的数据
 
                 //获取顶点纹理坐标
-                String exportFileName = String.Empty;
                 IList<UV> textureUVs = node.GetUVs();
 
                 //获取法向量------------TORevit2019
@@ -951,7 +946,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -1127,7 +1122,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message.ToString());
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -1361,15 +1356,14 @@ namespace RevitExporter
         private bool GetObjectProperty(Element element, string fileName, ref Dictionary<string, string> propInfo)
         {
             //Instance object
-            var wall = (Element)element;
-            if (null == wall)
+            if (null == element)
                 return false;
 
             //获取构件类名
             string categoryName = element.Category.Name;
 
             //获取构件的属性集合
-            ParameterSet pSet = wall.Parameters;
+            ParameterSet pSet = element.Parameters;
             foreach (Parameter param in pSet)//注意多语言环境的影响
             {
                 string paramName = param.Definition.Name;//参数的名称
@@ -1463,15 +1457,14 @@ namespace RevitExporter
                             if (null != _lv)
                             {
                                 //标高单位是英尺，换算为毫米
-                                vv = Math.Round(((double)_lv.Elevation * 304.8), 1);
+                                vv = Math.Round((_lv.Elevation * 304.8), 1);
                             }
                             value = vv.ToString();
                         }
                         else
                         {
                             //需要判断转化后的值如果为空则赋予原值，以免出错导致最后的值为空
-                            string id_value = (null != elemt ? elemt.Name : param.AsValueString());
-                            value = id_value;
+                            value = (null != elemt ? elemt.Name : param.AsValueString());
 
                         }
                     }
@@ -1522,8 +1515,7 @@ namespace RevitExporter
                 //有同名属性，第二个同名属性值被丢弃
                 if (!propInfo.ContainsKey(param.Definition.Name))
                 {
-                    var temp = param.Definition.Name;
-                    propInfo[temp] = value;
+                    propInfo[param.Definition.Name] = value;
 
                 }
             }

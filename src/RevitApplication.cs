@@ -43,8 +43,7 @@ namespace RevitExporter
             }
             catch (Exception e)
             {
-                string message = e.Message;
-                System.Windows.Forms.MessageBox.Show(message);
+                System.Windows.Forms.MessageBox.Show(e.Message);
                 return Autodesk.Revit.UI.Result.Failed;
             }
 

@@ -37,12 +37,11 @@ namespace RevitExporter
                     {
                         throw new Exception("当前不存在活动的项目文档，无法进行导出操作！");
                     }
-                    Autodesk.Revit.ApplicationServices.Application app = uiapp.Application;
                     Document doc = uidoc.Document;
                     //检查当前视图
                     try
                     {
-                        List<View3D> t_lstView = new List<View3D>((((from View3D v in new FilteredElementCollector(doc).OfClass(typeof(View3D)) where v.CanBePrinted && !v.IsTemplate select v))));
+                        List<View3D> t_lstView = new List<View3D>(from View3D v in new FilteredElementCollector(doc).OfClass(typeof(View3D)) where v.CanBePrinted && !v.IsTemplate select v);
                         if (t_lstView.Count == 0 || !(doc.ActiveView is View3D))
                         {
                             throw new Exception("当前项目不存在三维视图，无法导出！");
@@ -58,7 +57,7 @@ namespace RevitExporter
                     DefinitionBindingMapIterator iterator = map.ForwardIterator();
                     while (iterator.MoveNext())
                     {
-                        Definition d = iterator.Key as Definition;
+                        Definition d = iterator.Key;
                         if (BuiltInParameterGroup.PG_TEXT != d.ParameterGroup)
                         {
                             continue;
@@ -156,8 +155,7 @@ namespace RevitExporter
 
                     XmlDocument doc = new XmlDocument();
                     doc.Load(path2);
-                    XmlElement root = doc.DocumentElement;
-                    XmlNode rootitem = root as XmlNode;
+                    XmlNode rootitem = doc.DocumentElement;
                     if (rootitem != null)
                     {
                         foreach (XmlNode item in rootitem.ChildNodes.Cast<XmlNode>().ToList())
@@ -165,15 +163,15 @@ namespace RevitExporter
                             //有子节点   
                             if (item.ChildNodes.Count > 0)
                             {
-                                RemoveEmptyLayers(exportPath, item.Attributes[0].Value.ToString(), item, rootitem);
+                                RemoveEmptyLayers(exportPath, item.Attributes[0].Value, item, rootitem);
                             }
                             else
                             {
-                                if (Directory.Exists(exportPath + "\\" + item.Attributes[0].Value.ToString()) && Directory.GetFiles(exportPath + "\\" + item.Attributes[0].Value.ToString()).Length == 0)
+                                if (Directory.Exists(exportPath + "\\" + item.Attributes[0].Value) && Directory.GetFiles(exportPath + "\\" + item.Attributes[0].Value).Length == 0)
                                 {
                                     rootitem.RemoveChild(item);
                                 }
-                                else if (!Directory.Exists(exportPath + "\\" + item.Attributes[0].Value.ToString()))
+                                else if (!Directory.Exists(exportPath + "\\" + item.Attributes[0].Value))
                                 {
                                     rootitem.RemoveChild(item);
                                 }
@@ -196,15 +194,15 @@ namespace RevitExporter
                 //有子节点
                 if (item.ChildNodes.Count > 0)
                 {
-                    RemoveEmptyLayers(path, name + "\\" + item.Attributes[0].Value.ToString(),item,rootitem);
+                    RemoveEmptyLayers(path, name + "\\" + item.Attributes[0].Value,item,rootitem);
                 }
                 else
                 {
-                    if (Directory.Exists(path + "\\"+name+"\\" + item.Attributes[0].Value.ToString()) && Directory.GetFiles(path + "\\" + name + "\\" + item.Attributes[0].Value.ToString()).Length == 0)
+                    if (Directory.Exists(path + "\\"+name+"\\" + item.Attributes[0].Value) && Directory.GetFiles(path + "\\" + name + "\\" + item.Attributes[0].Value).Length == 0)
                     {
                         delNode(item, rootitem);
                     }
-                    else if (!Directory.Exists(path + "\\" + name + "\\" + item.Attributes[0].Value.ToString()))
+                    else if (!Directory.Exists(path + "\\" + name + "\\" + item.Attributes[0].Value))
                     {
                         delNode(item, rootitem);
                     }
@@ -378,8 +376,7 @@ namespace RevitExporter
             {
                 t_exporter.IncludeGeometricObjects = false;
                 t_exporter.ShouldStopOnError = true;
-                View t_view = doc.ActiveView;
-                View3D view = t_view as View3D;
+                View3D view = doc.ActiveView as View3D;
                 t_exporter.Export(view);
             }
         }
@@ -405,8 +402,6 @@ namespace RevitExporter
                 ParameterSet elementType = doc.GetElement(element.GetTypeId()).Parameters;
                 foreach (Parameter parameter in elementType)
                 {
-                    BuiltInParameterGroup group1 = parameter.Definition.ParameterGroup;
-                    ParameterType type = parameter.Definition.ParameterType;
                     string name = parameter.Definition.Name;
                     if (!paramLst.Contains(name))
                     {
@@ -438,8 +433,6 @@ namespace RevitExporter
             ParameterSet eleParameter = element.Parameters;
             foreach (Parameter parameter in eleParameter)
             {              
-                BuiltInParameterGroup group1 = parameter.Definition.ParameterGroup;
-                ParameterType type = parameter.Definition.ParameterType;
                 string name = parameter.Definition.Name;
                 if (!paramLst.Contains(name))
                 {
@@ -626,8 +619,7 @@ namespace RevitExporter
                                     {
                                         if (!string.IsNullOrEmpty(dicuprop[desWordsSet[i]]))
                                         {
-                                            string strr = EcanConvertToCh.convertCh(dicuprop[desWordsSet[i]]);
-                                            desWordsSet[i] = strr;
+                                            desWordsSet[i] = EcanConvertToCh.convertCh(dicuprop[desWordsSet[i]]);
                                         }
                                     }
                                 }
@@ -638,8 +630,7 @@ namespace RevitExporter
                             {
                                 if (!string.IsNullOrEmpty(desWordsSet[i]))
                                 {
-                                    string val= EcanConvertToCh.convertCh(desWordsSet[i]);
-                                    desWordsSet[i] = val;
+                                    desWordsSet[i] = EcanConvertToCh.convertCh(desWordsSet[i]);
                                 }
                             }
                         }

@@ -102,15 +102,15 @@ namespace RevitExportUSX
                 foreach (XmlElement item in typeNodes)
                 {
                     //获取大类名称
-                    string KeyText = item.Attributes["Name"].Value.ToString();
+                    string KeyText = item.Attributes["Name"].Value;
                     Hashtable valueTexture = new Hashtable();
                     foreach (XmlElement value in item.ChildNodes)
                     {
-                        if (!valueTexture.Contains(value.Attributes["OldPath"].Value.ToString()))
+                        if (!valueTexture.Contains(value.Attributes["OldPath"].Value))
                         {
-                            if (File.Exists(value.InnerText.ToString()))
+                            if (File.Exists(value.InnerText))
                             {
-                                valueTexture.Add(value.Attributes["OldPath"].Value.ToString(), value.InnerText.ToString());
+                                valueTexture.Add(value.Attributes["OldPath"].Value, value.InnerText);
                             }
                         }
                     }
@@ -468,7 +468,7 @@ namespace RevitExportUSX
             }
             catch (Exception err)
             {
-                MessageBox.Show(err.Message.ToString());
+                MessageBox.Show(err.Message);
             }
 
         }
@@ -717,7 +717,7 @@ namespace RevitExportUSX
             try
             {
                 //判断文件夹是否还存在
-                strPath = strPath.Trim().ToString();
+                strPath = strPath.Trim();
                 if (Directory.Exists(strPath))
                 {
                     string[] strDirs = Directory.GetDirectories(strPath);

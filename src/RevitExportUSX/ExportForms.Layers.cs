@@ -204,7 +204,7 @@ namespace RevitExportUSX
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message.ToString());
+                        MessageBox.Show(ex.Message);
                     }
 
 
@@ -622,7 +622,7 @@ namespace RevitExportUSX
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 

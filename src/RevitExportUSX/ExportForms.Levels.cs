@@ -202,7 +202,7 @@ namespace RevitExportUSX
                                         }
                                         catch (Exception mex)
                                         {
-                                            MessageBox.Show(mex.Message.ToString());
+                                            MessageBox.Show(mex.Message);
                                         }
                                     }
                                 }
@@ -227,7 +227,7 @@ namespace RevitExportUSX
             }
             catch (Exception mex)
             {
-                System.Windows.Forms.MessageBox.Show(mex.Message.ToString());
+                System.Windows.Forms.MessageBox.Show(mex.Message);
             }
             PageCategoryISCanNext();
         }
@@ -312,7 +312,7 @@ namespace RevitExportUSX
             }
             catch (Exception mex)
             {
-                System.Windows.Forms.MessageBox.Show(mex.Message.ToString());
+                System.Windows.Forms.MessageBox.Show(mex.Message);
             }
             PageCategoryISCanNext();
         }
@@ -708,7 +708,7 @@ namespace RevitExportUSX
             }
             catch (Exception mex)
             {
-                System.Windows.Forms.MessageBox.Show(mex.Message.ToString());
+                System.Windows.Forms.MessageBox.Show(mex.Message);
             }
             PageCategoryISCanNext();
         }
@@ -757,7 +757,7 @@ namespace RevitExportUSX
             }
             catch (Exception mex)
             {
-                System.Windows.Forms.MessageBox.Show(mex.Message.ToString());
+                System.Windows.Forms.MessageBox.Show(mex.Message);
             }
             PageCategoryISCanNext();
         }

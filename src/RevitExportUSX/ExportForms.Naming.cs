@@ -58,7 +58,7 @@ namespace RevitExportUSX
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             PageCategoryISCanNext();
         }
@@ -108,18 +108,18 @@ namespace RevitExportUSX
             m_levelDefinition.Clear();
             foreach (var item in configXml.Element("Xml").Element("LevelGrid").Elements())
             {
-                m_levelDefinition.Add(item.Value.ToString());
+                m_levelDefinition.Add(item.Value);
             }
             m_propertymap.Clear();
             foreach (var items in configXml.Element("Xml").Element("FieldMaps").Elements())
             {
-                int level = Convert.ToInt32(items.Attribute("Level").Value.ToString());
+                int level = Convert.ToInt32(items.Attribute("Level").Value);
                 m_propertymap[level] = new Dictionary<string,string>();
                 foreach (var item in items.Elements())
                 {
-                    if (!m_propertymap[level].Keys.Contains(item.Attribute("original").Value.ToString()))
+                    if (!m_propertymap[level].Keys.Contains(item.Attribute("original").Value))
                     {
-                        m_propertymap[level].Add(item.Attribute("original").Value.ToString(),item.Value.ToString());
+                        m_propertymap[level].Add(item.Attribute("original").Value,item.Value);
                     }
                   
                 }
@@ -378,7 +378,7 @@ namespace RevitExportUSX
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }
             
 

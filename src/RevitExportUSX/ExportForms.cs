@@ -901,13 +901,13 @@ namespace RevitExportUSX
 
                 foreach (System.Xml.XmlNode category in categorylst)
                 {
-                    string categoryname = category.Attributes["Name"].Value.ToString();
+                    string categoryname = category.Attributes["Name"].Value;
 
                     TreeNode currentNode = null;
 
                     foreach (TreeNode nodeOne in treeView1.Nodes)
                     {
-                        if (nodeOne.Text.ToString().Equals(categoryname))
+                        if (nodeOne.Text.Equals(categoryname))
                         {
                             currentNode = nodeOne;
                             break;
@@ -922,7 +922,7 @@ namespace RevitExportUSX
                             {
                                 if (property.InnerText != null && property.InnerText != "")
                                 {
-                                    if (nodeTwo.Text.ToString().Equals(property.InnerText))
+                                    if (nodeTwo.Text.Equals(property.InnerText))
                                     {
                                         nodeTwo.Checked = true;
                                     }

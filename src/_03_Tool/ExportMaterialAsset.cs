@@ -20,9 +20,8 @@ namespace RevitExporter._03_Tool
                     DumpAssetProperties(ref curMatAsset, asset);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
 
@@ -38,9 +37,8 @@ namespace RevitExporter._03_Tool
                     }
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
         private static void DumpConnectedProperties(ref MATERIAL_ASSET_INFO curMatAsset, AssetProperty prop)
@@ -53,9 +51,8 @@ namespace RevitExporter._03_Tool
                     DumpAssetProperty(ref curMatAsset, prop.GetConnectedProperty(i));
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
 
@@ -171,9 +168,8 @@ namespace RevitExporter._03_Tool
                     DumpConnectedProperties(ref curMatAsset, prop);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
         private static void GetBoolPropertyValue(ref MATERIAL_ASSET_INFO curMatAsset, string propName, AssetPropertyBoolean prop)
@@ -185,9 +181,8 @@ namespace RevitExporter._03_Tool
                     curMatAsset.isRepeated = prop.Value;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
         private static void GetStringPropertyValue(ref MATERIAL_ASSET_INFO curMatAsset, string propName, AssetPropertyString prop)
@@ -204,9 +199,8 @@ namespace RevitExporter._03_Tool
                     curMatAsset.filePath = GetTexturePath(fileName);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
         private static string GetTexturePath(string textureName)
@@ -254,9 +248,8 @@ namespace RevitExporter._03_Tool
                     return string.Empty;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
                 return null;
             }
         }
@@ -291,9 +284,8 @@ namespace RevitExporter._03_Tool
                     curMatAsset.vScale = 0.9973632 / curMatAsset.yReal;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
         private static void GetDoublePropertyValue(ref MATERIAL_ASSET_INFO curMatAsset, string propName, AssetPropertyDouble prop)
@@ -305,9 +297,8 @@ namespace RevitExporter._03_Tool
                     curMatAsset.angle = prop.Value;
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                string err = e.Message.ToString();
             }
         }
     }

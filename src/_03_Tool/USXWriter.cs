@@ -29,10 +29,9 @@ namespace RevitExporter._03_Tool
                 {
                     foreach (applique ap in listap)
                     {
-                        applique a = ap as applique;
-                        if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TexturePath)))
+                        if (!File.Exists(Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(ap.TexturePath)))
                         {
-                            File.Copy(a.TexturePath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(a.TexturePath));
+                            File.Copy(ap.TexturePath, Path.GetDirectoryName(exportPath) + "\\" + Path.GetFileName(ap.TexturePath));
                         }
                     }
                 }
@@ -528,8 +527,7 @@ namespace RevitExporter._03_Tool
                         sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                         sw.WriteLine("  TextureFilename Diffuse {");
 
-                        string textureName = "";
-                        textureName = Path.GetFileName(a.TexturePath);
+                        string textureName = Path.GetFileName(a.TexturePath);
                         sw.WriteLine("      \"" + textureName + "\";");
                         sw.WriteLine("  }");
                         sw.WriteLine("}");
@@ -573,7 +571,6 @@ namespace RevitExporter._03_Tool
                         sw.WriteLine("  0.000000; 0.000000; 0.000000;;");
                         sw.WriteLine("  TextureFilename Diffuse {");
 
-                         textureName = "";
                         textureName = Path.GetFileName(a.TexturePath);
                         sw.WriteLine("      \"" + textureName + "\";");
                         sw.WriteLine("  }");
