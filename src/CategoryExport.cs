@@ -93,21 +93,21 @@ namespace RevitExporter
 
                         if (defTypeName.Equals("URL"))
                         {
-                            if ((int)builtPType == -5000100)
+                            if (builtPType == BuiltInParameterGroup.PG_IDENTITY_DATA)
                             {
                                 CustomExporterContext.ParseProperty(m_doc, pType, ref dicp);
                             }
                         }
                         if (defTypeName.Equals("说明"))
                         {
-                            if ((int)builtPType == -5000100)
+                            if (builtPType == BuiltInParameterGroup.PG_IDENTITY_DATA)
                             {
                                 CustomExporterContext.ParseProperty(m_doc, pType, ref dicp);
                             }
                         }
                         if (defTypeName.Equals("注释记号"))
                         {
-                            if ((int)builtPType == -5000100)
+                            if (builtPType == BuiltInParameterGroup.PG_IDENTITY_DATA)
                             {
                                 CustomExporterContext.ParseProperty(m_doc, pType, ref dicp);
                             }
@@ -214,7 +214,7 @@ namespace RevitExporter
 
                         if (defTypeName.Equals("注释"))
                         {
-                            if ((int)builtPType == -5000100 || (int)builtPType == -5000101)
+                            if (builtPType == BuiltInParameterGroup.PG_IDENTITY_DATA || builtPType == BuiltInParameterGroup.PG_GEOMETRY)
                             {
                                 CustomExporterContext.ParseProperty(m_doc, pType, ref dicp);
                                 if (!string.IsNullOrEmpty(dicp["注释"]))
@@ -229,7 +229,7 @@ namespace RevitExporter
                                             if (defInsName.Equals("长"))
                                             {
                                                 CustomExporterContext.ParseProperty(m_doc, pInstance, ref dicp);
-                                                if ((int)builtIns == -5000101)
+                                                if (builtIns == BuiltInParameterGroup.PG_GEOMETRY)
                                                 {
                                                     if (!string.IsNullOrEmpty(dicp["长"]))
                                                     {

@@ -1487,7 +1487,7 @@ namespace RevitExporter
                     else//系统中数值类型混乱
                     {
                         //是否使用颜色输出--这样输出是准确的颜色一样没偏差
-                        if ((int)param.Definition.ParameterGroup == -5000104)
+                        if (param.Definition.ParameterGroup == BuiltInParameterGroup.PG_GRAPHICS)
                         {
 
                             value = System.Drawing.ColorTranslator.FromOle(param.AsInteger()).ToString();

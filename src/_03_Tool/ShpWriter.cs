@@ -51,7 +51,7 @@ namespace RevitExporter._03_Tool
                         }
                         STVector center = centers[centerKey];
                         //英尺转米，减去偏移量，与usx顶点一致
-                        writer.Geometry = new Point(center.X * 0.3048 - commonData.BigNumX, center.Z * 0.3048 - commonData.BigNumY);
+                        writer.Geometry = new Point(center.X * CustomExporterContext.FT_TO_METER - commonData.BigNumX, center.Z * CustomExporterContext.FT_TO_METER - commonData.BigNumY);
                         for (int i = 0; i < data.m_allKindOfPropName.Count; i++)
                         {
                             //构件没有的属性为空

@@ -171,9 +171,9 @@ namespace RevitExporter._03_Tool
                 //换算网格顶点为UTM坐标
                 double tempx = usxData.m_points[i].X + fileOffsetX;
                 double tempy = usxData.m_points[i].Y + fileOffsetY;
-                double newx = (tempx * cosa - tempy * sina) * 0.3048 - converFactorX;
-                double newy = (tempx * sina + tempy * cosa) * 0.3048 - converFactorY;
-                double newz = usxData.m_points[i].Z * 0.3048;
+                double newx = (tempx * cosa - tempy * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                double newy = (tempx * sina + tempy * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                double newz = usxData.m_points[i].Z * CustomExporterContext.FT_TO_METER;
 
                 if (i == lastpointindex)
                 {
@@ -189,36 +189,36 @@ namespace RevitExporter._03_Tool
                             {
                                 double tempx0 = listap[k].linepoint[0].X + fileOffsetX;
                                 double tempy0 = listap[k].linepoint[0].Y + fileOffsetY;
-                                double newx0 = (tempx0 * cosa - tempy0 * sina) * 0.3048 - converFactorX;
-                                double newy0 = (tempx0 * sina + tempy0 * cosa) * 0.3048 - converFactorY;
-                                double newz0 = listap[k].linepoint[0].Z * 0.3048;
+                                double newx0 = (tempx0 * cosa - tempy0 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy0 = (tempx0 * sina + tempy0 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz0 = listap[k].linepoint[0].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx0 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz0 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy0 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx1 = listap[k].linepoint[1].X + fileOffsetX;
                                 double tempy1 = listap[k].linepoint[1].Y + fileOffsetY;
-                                double newx1 = (tempx1 * cosa - tempy1 * sina) * 0.3048 - converFactorX;
-                                double newy1 = (tempx1 * sina + tempy1 * cosa) * 0.3048 - converFactorY;
-                                double newz1 = listap[k].linepoint[1].Z * 0.3048 + offsetInfo.m_projOffset.zBias;
+                                double newx1 = (tempx1 * cosa - tempy1 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy1 = (tempx1 * sina + tempy1 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz1 = listap[k].linepoint[1].Z * CustomExporterContext.FT_TO_METER + offsetInfo.m_projOffset.zBias;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx1 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz1 - pyz,
                                                                        newy1 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx2 = listap[k].linepoint[2].X + fileOffsetX;
                                 double tempy2 = listap[k].linepoint[2].Y + fileOffsetY;
-                                double newx2 = (tempx2 * cosa - tempy2 * sina) * 0.3048 - converFactorX;
-                                double newy2 = (tempx2 * sina + tempy2 * cosa) * 0.3048 - converFactorY;
-                                double newz2 = listap[k].linepoint[2].Z * 0.3048;
+                                double newx2 = (tempx2 * cosa - tempy2 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy2 = (tempx2 * sina + tempy2 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz2 = listap[k].linepoint[2].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx2 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz2 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy2 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx3 = listap[k].linepoint[3].X + fileOffsetX;
                                 double tempy3 = listap[k].linepoint[3].Y + fileOffsetY;
-                                double newx3 = (tempx3 * cosa - tempy3 * sina) * 0.3048 - converFactorX;
-                                double newy3 = (tempx3 * sina + tempy3 * cosa) * 0.3048 - converFactorY;
-                                double newz3 = listap[k].linepoint[3].Z * 0.3048;
+                                double newx3 = (tempx3 * cosa - tempy3 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy3 = (tempx3 * sina + tempy3 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz3 = listap[k].linepoint[3].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};;", newx3 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz3 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy3 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
@@ -227,36 +227,36 @@ namespace RevitExporter._03_Tool
                             {
                                 double tempx0 = listap[k].linepoint[0].X + fileOffsetX;
                                 double tempy0 = listap[k].linepoint[0].Y + fileOffsetY;
-                                double newx0 = (tempx0 * cosa - tempy0 * sina) * 0.3048 - converFactorX;
-                                double newy0 = (tempx0 * sina + tempy0 * cosa) * 0.3048 - converFactorY;
-                                double newz0 = listap[k].linepoint[0].Z * 0.3048;
+                                double newx0 = (tempx0 * cosa - tempy0 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy0 = (tempx0 * sina + tempy0 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz0 = listap[k].linepoint[0].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx0 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz0 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy0 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx1 = listap[k].linepoint[1].X + fileOffsetX;
                                 double tempy1 = listap[k].linepoint[1].Y + fileOffsetY;
-                                double newx1 = (tempx1 * cosa - tempy1 * sina) * 0.3048 - converFactorX;
-                                double newy1 = (tempx1 * sina + tempy1 * cosa) * 0.3048 - converFactorY;
-                                double newz1 = listap[k].linepoint[1].Z * 0.3048;
+                                double newx1 = (tempx1 * cosa - tempy1 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy1 = (tempx1 * sina + tempy1 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz1 = listap[k].linepoint[1].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx1 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz1 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy1 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx2 = listap[k].linepoint[2].X + fileOffsetX;
                                 double tempy2 = listap[k].linepoint[2].Y + fileOffsetY;
-                                double newx2 = (tempx2 * cosa - tempy2 * sina) * 0.3048 - converFactorX;
-                                double newy2 = (tempx2 * sina + tempy2 * cosa) * 0.3048 - converFactorY;
-                                double newz2 = listap[k].linepoint[2].Z * 0.3048;
+                                double newx2 = (tempx2 * cosa - tempy2 * sina) * CustomExporterContext.FT_TO_METER - converFactorX;
+                                double newy2 = (tempx2 * sina + tempy2 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz2 = listap[k].linepoint[2].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx2 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz2 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy2 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
 
                                 double tempx3 = listap[k].linepoint[3].X + fileOffsetX;
                                 double tempy3 = listap[k].linepoint[3].Y + fileOffsetY;
-                                double newx3 = (tempx3 * cosa - tempy3 * sina) * 0.3048 - converFactorX ;
-                                double newy3 = (tempx3 * sina + tempy3 * cosa) * 0.3048 - converFactorY;
-                                double newz3 = listap[k].linepoint[3].Z * 0.3048;
+                                double newx3 = (tempx3 * cosa - tempy3 * sina) * CustomExporterContext.FT_TO_METER - converFactorX ;
+                                double newy3 = (tempx3 * sina + tempy3 * cosa) * CustomExporterContext.FT_TO_METER - converFactorY;
+                                double newz3 = listap[k].linepoint[3].Z * CustomExporterContext.FT_TO_METER;
                                 sw.WriteLine("{0:f4};{1:f4};{2:f4};,", newx3 + offsetInfo.m_projOffset.xBias + offsetInfo.m_converFactor.xBase - pyx,
                                                                        newz3 + offsetInfo.m_projOffset.zBias - pyz,
                                                                        newy3 + offsetInfo.m_converFactor.yBase + offsetInfo.m_projOffset.yBias - pyy);
@@ -602,7 +602,7 @@ namespace RevitExporter._03_Tool
             //一定的误差，因此需要计算出一个基数，把两者的数据范围调整得比较一致，这样才能保证当网格点XYZ都
             //取整时候能保持精度
             double tmpX = ((Math.Cos(RProjectInfo_AngleOffset) * (usxData.m_points[0].X + RFileInfo_X) - (usxData.m_points[0].Y + RFileInfo_Y) * Math.Sin(RProjectInfo_AngleOffset)));
-            tmpX *= 0.3048;//feet to m
+            tmpX *= CustomExporterContext.FT_TO_METER;//feet to m
             int RProjectInfo_XConvertBase = Convert.ToInt32(tmpX);
             if (RProjectInfo_XConvertBase > 10000)
             {
@@ -615,7 +615,7 @@ namespace RevitExporter._03_Tool
             }
 
             double tmpY = ((usxData.m_points[0].X + RFileInfo_X) * Math.Sin(RProjectInfo_AngleOffset) + Math.Cos(RProjectInfo_AngleOffset) * (usxData.m_points[0].Y + RFileInfo_Y));
-            tmpY *= 0.3048;//feet to m
+            tmpY *= CustomExporterContext.FT_TO_METER;//feet to m
             int RProjectInfo_YConvertBase = Convert.ToInt32(tmpY);
             if (RProjectInfo_YConvertBase > 10000)
             {
