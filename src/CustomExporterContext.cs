@@ -844,7 +844,7 @@ namespace RevitExporter
                 //获取顶点纹理坐标
                 IList<UV> textureUVs = node.GetUVs();
 
-                //获取法向量------------TORevit2019
+                //获取法向量
                 XYZ normal = node.GetNormal(0);
                 //三角形面片数据
                 IList<PolymeshFacet> Facets = node.GetFacets();
@@ -1752,7 +1752,7 @@ namespace RevitExporter
             int nTris = m_usxData.m_meshTriangles.Count;
             int nPts = m_usxData.m_points.Count;
 
-            //第3阶段，依据构件包围盒中心点，如果存在同种构件，则位置坐标都相同
+            //依据构件包围盒中心点，如果存在同种构件，则位置坐标都相同
             if (nTris == 0 || nPts == 0)
                 return false;
 

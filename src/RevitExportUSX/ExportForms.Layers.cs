@@ -91,7 +91,6 @@ namespace RevitExportUSX
                     return;
                 }
 
-                //2019.7.4
                 m_levelDefinition.Clear();
                 if (comboBoxLevel1.SelectedItem != null)
                 {
@@ -210,7 +209,7 @@ namespace RevitExportUSX
 
                 }
 
-                //2019-11-19 分级确定后，添加特有属性表格
+                //分级确定后，添加特有属性表格
                 dataGridViewSpacitalSet.Rows.Clear();
                 dataGridViewSpacitalSet.RowCount = 0;
                 List<string> listlabel = new List<string>();
@@ -412,7 +411,7 @@ namespace RevitExportUSX
                 {
                     //读取分级，读取属性公名
                     comdata.m_exportType = EXPORT_TYPE.TYPE_PROPERTY;
-                    //2019.6.9 获取分级文件名称
+                    //获取分级文件名称
                     if (cbxfuhaoset.SelectedItem != null)
                     {
                         comdata.m_nameSeparator = cbxfuhaoset.SelectedItem.ToString();
@@ -521,7 +520,7 @@ namespace RevitExportUSX
                     }
 
                     //创建配置文件，并写入信息
-                    CreateConfig(outPutDir.Name, outPutDir.FullName); //2019-10-31 //可通过附加属性过滤过件
+                    CreateConfig(outPutDir.Name, outPutDir.FullName); //可通过附加属性过滤过件
                     WriteConfig(outPutDir.FullName);
                     WriteUpdateShpName(outPutDir.FullName); //生成上下缀条idx
                 }
@@ -686,7 +685,6 @@ namespace RevitExportUSX
 
         }
 
-        //2019.12.27 方法
         private void SpatialSetCellContentClick(DataGridViewCellEventArgs e)
         {
             if (e.ColumnIndex == 1 && e.RowIndex != -1)
@@ -753,7 +751,6 @@ namespace RevitExportUSX
             }
         }
 
-        //2019.12.27
         private bool bCheckBoxModel_AllCheck()
         {
             bool ischeckall = true;
@@ -768,7 +765,6 @@ namespace RevitExportUSX
             return ischeckall;
         }
 
-        //2019.12.27
         private bool bCheckBoxISUnderGround_AllCheck()
         {
             bool ischeckall = true;
@@ -784,7 +780,6 @@ namespace RevitExportUSX
         }
 
 
-        //2019.12.27
         private bool bCheckBoxcbxpropIsRoom_AllChecked()
         {
             bool ischeckall = true;
@@ -799,7 +794,6 @@ namespace RevitExportUSX
             return ischeckall;
         }
 
-        //2019.12.27
         private void dataGridViewSpacitalSet_CellContentDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             SpatialSetCellContentClick(e);
