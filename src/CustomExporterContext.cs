@@ -450,7 +450,7 @@ namespace RevitExporter
                         }
                         else if (paraName.CompareTo("到正北的角度") == 0)
                         {
-                            if (m_commonData.ISCustomerAngle)
+                            if (m_commonData.IsCustomAngle)
                             {
                                 m_offsetInfo.m_projOffset.aBias = 0.017453292519943295 * m_commonData.basePointAngle;
                             }

@@ -148,13 +148,13 @@ namespace RevitExporter
                 }
 
                 string exportPath = _exportFilePath;
-                string path3 = Path.GetFileNameWithoutExtension(exportPath);
-                string path2 = _exportFilePath + "\\" + path3 + ".bimprj";
-                if (File.Exists(path2))
+                string exportFileName = Path.GetFileNameWithoutExtension(exportPath);
+                string bimprjPath = _exportFilePath + "\\" + exportFileName + ".bimprj";
+                if (File.Exists(bimprjPath))
                 {
 
                     XmlDocument doc = new XmlDocument();
-                    doc.Load(path2);
+                    doc.Load(bimprjPath);
                     XmlNode rootitem = doc.DocumentElement;
                     if (rootitem != null)
                     {
@@ -179,7 +179,7 @@ namespace RevitExporter
                         }
                     }
 
-                    doc.Save(path2);
+                    doc.Save(bimprjPath);
 
                 }
 

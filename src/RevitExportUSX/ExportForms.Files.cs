@@ -207,17 +207,17 @@ namespace RevitExportUSX
             for (int i = 0; i < dataGridView1.RowCount; i++)
             {
 
-                string m = dataGridView1.Rows[i].Cells[0].Value.ToString();
-                string p = dataGridView1.Rows[i].Cells[1].Value as string;
-                if ((p == string.Empty) || (p == null) || Encoding.Default.GetByteCount(p) > 10)
+                string oldName = dataGridView1.Rows[i].Cells[0].Value.ToString();
+                string newName = dataGridView1.Rows[i].Cells[1].Value as string;
+                if ((newName == string.Empty) || (newName == null) || Encoding.Default.GetByteCount(newName) > 10)
                 {
                     MessageBox.Show("所有属性必须修改，不能为空，长度不能超过5个，还有属性没有设置正确。");
                     e.Page = PageShpName;
                     return;
                 }
-                if (comdata.m_invalidPropNameSet.Keys.Contains(m))
+                if (comdata.m_invalidPropNameSet.Keys.Contains(oldName))
                 {
-                    comdata.m_invalidPropNameSet[m] = p;
+                    comdata.m_invalidPropNameSet[oldName] = newName;
 
                 }
             }
@@ -427,7 +427,7 @@ namespace RevitExportUSX
                     //设置角度
                     if (ckcustomer.Checked)
                     {
-                        comdata.ISCustomerAngle = true;
+                        comdata.IsCustomAngle = true;
                         if (!string.IsNullOrEmpty(txtCustomerAngle.Text.Trim()))
                         {
                             comdata.basePointAngle = Convert.ToDouble(txtCustomerAngle.Text.Trim());

@@ -580,7 +580,7 @@ namespace RevitExportUSX
                     //判断是否为自定义绕基点旋转
                     if (ckcustomer.Checked == true)
                     {
-                        comdata.ISCustomerAngle = true;
+                        comdata.IsCustomAngle = true;
                         if (!string.IsNullOrEmpty(txtCustomerAngle.Text.Trim()))
                         {
                             comdata.basePointAngle = Convert.ToDouble(txtCustomerAngle.Text.Trim());

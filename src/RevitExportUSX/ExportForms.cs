@@ -226,7 +226,7 @@ namespace RevitExportUSX
             dicSpatialSet.Clear();
             header.Title = "属性筛选设置";
             header.Description = "请选择需要的属性";
-            int b = 0;
+            int exportCount = 0;
             for (int i = 0; i < dataGridViewCategory.RowCount; i++)
             {
 
@@ -241,7 +241,7 @@ namespace RevitExportUSX
                 }
                 else
                 {
-                    b++;
+                    exportCount++;
                     comdata.m_categoryInfo[i].m_isUSXExport = true;
                     comdata.m_categoryInfo[i].m_isPropertyExport = true;
                     if (!((bool)dataGridViewCategory.Rows[i].Cells[2].EditedFormattedValue))
@@ -303,7 +303,7 @@ namespace RevitExportUSX
                 MessageBox.Show("视图中的元素不满足导出模型的要求！（温馨提示：这些元素没有面）");
                 e.Page = PageFamily;
             }
-            else if (b == 0)
+            else if (exportCount == 0)
             {
                 MessageBox.Show("至少选择一个或者多个模型进行导出！");
                 e.Page = PageFamily;

@@ -19,7 +19,7 @@ namespace RevitExporter._03_Tool
         /// </summary>
         /// <param name="shpData">导出文件夹及其构件属性</param>
         /// <param name="commonData"></param>
-        /// <param name="centers">构件中心点（英尺，X、Z为平面坐标），键为modeexsoin+构件Id</param>
+        /// <param name="centers">构件中心点（英尺，X、Z为平面坐标），键为m_namePrefix+构件Id</param>
         public void CreateShpFiles(Dictionary<string, ShpData> shpData, CommonData commonData, Dictionary<string, STVector> centers)
         {
             foreach (KeyValuePair<string, ShpData> kv in shpData)

@@ -125,7 +125,7 @@ namespace RevitExporter._04_Data
 
 
 
-        public bool ISCustomerAngle = false;
+        public bool IsCustomAngle = false;
         /// <summary>
         /// 基准点角度
         /// </summary>
