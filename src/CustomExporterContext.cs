@@ -868,15 +868,7 @@ namespace RevitExporter
                         double tempV = 0.0;
                         //如果材质发生了偏转，则构建也必须偏转相应的角度--防止构件坐标变换
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
-                        if (normal.Z < 0)//分正反面
-                        {
-                            RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-                        }
-                        else
-                        {
-                            RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-
-                        }
+                        RotateUV(v1.U, v1.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         v1.U = tempU;
                         v1.V = tempV;
@@ -895,15 +887,7 @@ namespace RevitExporter
                         double tempV = 0.0;
                         //如果材质发生了偏转，则构建也必须偏转相应的角度--防止构件坐标变换
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
-                        if (normal.Z < 0)//分正反面
-                        {
-                            RotateUV(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-                        }
-                        else
-                        {
-                            RotateUV(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-
-                        }
+                        RotateUV(v2.U, v2.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         v2.U = tempU;
                         v2.V = tempV;
@@ -922,15 +906,7 @@ namespace RevitExporter
                         double tempV = 0.0;
                         //如果材质发生了偏转，则构建也必须偏转相应的角度--防止构件坐标变换
                         //z轴始终向上，根据z轴法线方向判定旋转方向。
-                        if (normal.Z < 0)//分正反面
-                        {
-                            RotateUV(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-                        }
-                        else
-                        {
-                            RotateUV(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
-
-                        }
+                        RotateUV(v3.U, v3.V, m_usxData.m_materials.CurrentMaterial.angle, ref tempU, ref tempV, normal.Z);
 
                         v3.U = tempU;
                         v3.V = tempV;
