@@ -38,9 +38,6 @@ namespace RevitExporter._03_Tool
                 WriteLocationData(sWriter, usxData, offsetInfo,listap,pyX,pyY,pyZ);
                 WriteMaterialData(sWriter, usxData, listap);
                 sWriter.WriteLine("}");
-                sWriter.Flush();
-                sWriter.Close();
-                fStream.Close();
             }
         }
 
